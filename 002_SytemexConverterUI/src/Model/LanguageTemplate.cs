@@ -1,0 +1,57 @@
+using System;
+
+namespace Sytemex.Converter.UI.Model
+{
+   public class LanguageTemplate
+    {
+       public bool IsFirst { get; set; }
+       public bool IsLast { get; set; }
+      public string Name { get; set; }
+      public string NativeName { get; set; }
+      public string ISOCode { get; set; }
+      public string Culture { get; set; }
+      public string ImagePath
+      {
+          get
+          {
+              // Relative pack path built from the code, for example "de" gives
+              // "../Resources/Images/language/de.png".
+              return "../Resources/Images/language/" + ISOCode + ".png";
+          }
+      }
+
+      /// <summary>
+      /// Two templates are equal when their ISOCode matches, whatever their names or culture. Two
+      /// null codes also count as equal.
+      /// </summary>
+      public override bool Equals(object obj)
+      {
+          LanguageTemplate sett = obj as LanguageTemplate;
+          if (sett == null)
+              return false;
+          return (this.ISOCode == sett.ISOCode);
+
+      }
+
+      /// <summary>
+      /// IsFirst and IsLast are not set here. They stay false until a caller marks the ends of a
+      /// list.
+      /// </summary>
+      public LanguageTemplate(string name, string nativename, string isocode, string cult)
+      {
+          Name = name;
+          NativeName = nativename;
+          ISOCode = isocode;
+          Culture = cult;
+      }
+
+      /// <summary>
+      /// The hash comes from the object reference, not from ISOCode. Templates that are equal by
+      /// Equals can hash differently, so dictionary and set lookups by value may miss.
+      /// </summary>
+      public override int GetHashCode()
+      {
+          return base.GetHashCode();
+      }
+    }
+}
