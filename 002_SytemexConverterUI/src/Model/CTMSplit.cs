@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.IO;
 using System.Globalization;
+using Sytemex.Converter.UI.Utils;
 
 namespace Sytemex.Converter.UI.Model
 {

@@ -130,6 +130,11 @@ namespace Sytemex.Converter.UI.Model
         /// </summary>
         public override void Initialize() { InitializeDeviceItemFormat(); }
 
+        /// <summary>
+        /// A format item shows the button image of its format.
+        /// </summary>
+        public override void GetImage() { _itemImage = _parentDevice.ButtonImage; }
+
         #region Private
         /// <summary>
         /// Width and height must be resolved before copying them into the base properties; the rest

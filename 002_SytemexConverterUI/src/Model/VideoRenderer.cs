@@ -66,6 +66,10 @@ namespace Sytemex.Converter.UI.Model
         public bool IsNeedJoinFiles { get; set; }
 
         private bool _isConvertingFiles = false;
+        /// <summary>
+        /// True from StartConvert until the queue is finished, stopped or cleared.
+        /// </summary>
+        internal bool IsConvertingFiles { get { return _isConvertingFiles; } }
 
         /// <summary>
         /// Only the first queued file gets a converter task at once. Later files wait until
