@@ -219,7 +219,7 @@ namespace Sytemex.Converter.UI
 
         private void LinkToSite_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            MainWindowVM.LincToSiteEcecuted(e.Parameter as Uri);
+            MainWindowVM.LincToSiteEcecuted(e.Parameter is string ? new Uri((string)e.Parameter) : e.Parameter as Uri);
             e.Handled = true;
         }
 

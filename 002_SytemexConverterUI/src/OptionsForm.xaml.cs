@@ -75,11 +75,11 @@ namespace Sytemex.Converter.UI
                 _mainWindow.ShowLanguageChangedForm();        }
 
         /// <summary>
-        /// Copies the change in offset, not the offset itself, into the separate scrollbar.
+        /// Copies the offset into the separate scrollbar.
         /// </summary>
         private void scrollVeiwerDevices_ScrollChanged(object sender, ScrollChangedEventArgs e)
         {
-            realScrollbar.Value = e.VerticalChange;
+            realScrollbar.Value = e.VerticalOffset;
         }
 
         private void realScrollbar_Scroll(object sender, System.Windows.Controls.Primitives.ScrollEventArgs e)

@@ -1,6 +1,10 @@
 namespace Sytemex.Converter.UI.ViewModel
 {
+	using System;
 	using System.ComponentModel;
+	using System.Linq.Expressions;
+	using System.Runtime.CompilerServices;
+	using System.Windows.Input;
 
 	public class ViewModelBase : INotifyPropertyChanged, IDataErrorInfo
 	{
@@ -13,6 +17,14 @@ namespace Sytemex.Converter.UI.ViewModel
 				return _commands ?? (_commands = new CommandHolder());
 			}
 		}
+
+		/// <summary>
+		/// The command of the given property, from this view model's Commands.
+		/// </summary>
+		protected ICommand GetOrCreateCommand<T>(Expression<Func<T>> commandProperty, Action<object> execute)
+		{
+			return Commands.GetOrCreateCommand(commandProperty, execute);
+		}
 		#endregion
 			
 
@@ -21,7 +33,7 @@ namespace Sytemex.Converter.UI.ViewModel
 
 		public event PropertyChangedEventHandler PropertyChanged;
 
-		protected void OnPropertyChanged(string propertyName)
+		protected void OnPropertyChanged([CallerMemberName] string propertyName = null)
 		{
 			if (PropertyChanged != null)
 				PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
