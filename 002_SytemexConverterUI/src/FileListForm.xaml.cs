@@ -9,7 +9,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media.Effects;
-using Sytemex.Converter.Conversion.MediaFiles;
 using Sytemex.Converter.UI.Controls;
 using Sytemex.Converter.UI.Model;
 using Sytemex.Converter.UI.Utils;
@@ -274,6 +273,13 @@ namespace Sytemex.Converter.UI
     internal void ShowSubtitlePopup()
     {
       ShowSubtitlePopup(_lastBtn, _lastFileForConvert);
+    }
+
+    private void SubtitleButton_Click(object sender, RoutedEventArgs e)
+    {
+      ToggleButton btn = sender as ToggleButton;
+      FileForConvert fileForConvert = btn == null ? null : btn.DataContext as FileForConvert;
+      if (fileForConvert != null) ShowSubtitlePopup(btn, fileForConvert);
     }
 
     #endregion

@@ -6,10 +6,8 @@ using System.Diagnostics.CodeAnalysis;
 using System.Windows;
 using System.Windows.Input;
 using Sytemex.Converter.UI.Model;
-using Sytemex.Converter.UI.Model.EventArgsClasses;
 using Sytemex.Converter.UI.Utils;
 using System.Windows.Media.Imaging;
-using Sytemex.Converter.Conversion.MediaFiles;
 using System.Windows.Forms;
 
 #endregion

@@ -65,12 +65,14 @@ namespace Sytemex.Converter.UI.ViewModel
         public Visibility BrowseSubtitleFileButtonVisibility { get; set; }
 
         /// <summary>
-        /// Always reads back the "select file" prompt, whatever was set.
+        /// Path of the file's subtitle file, or the "select file" prompt when it has none.
         /// </summary>
         public string PathToFileWithSubtitle
         {
             get
             {
+                if (_fileForConvert.FileInfoWithSubtitle != null)
+                    return _fileForConvert.FileInfoWithSubtitle.FullName;
                 return Resources.FormSubtitleSelectFileText;
             }
             set
@@ -86,7 +88,6 @@ namespace Sytemex.Converter.UI.ViewModel
         {
             get 
             {
-                // Since the path always equals the prompt, this returns the lighter brush.
                 if (PathToFileWithSubtitle != Resources.FormSubtitleSelectFileText)
                 {
                     return _backgroundWhithSubtitle; //gray 
@@ -109,7 +110,7 @@ namespace Sytemex.Converter.UI.ViewModel
         }
 
         /// <summary>
-        /// An empty, null or missing path yields no file; the result is not stored on the file.
+        /// An empty, null or missing path yields no file; the result is stored on the file.
         /// </summary>
         private void SetFileWithSubtitle(String value)
         {
@@ -122,6 +123,7 @@ namespace Sytemex.Converter.UI.ViewModel
                     subtitleFile = null;
             }
 
+            _fileForConvert.FileInfoWithSubtitle = subtitleFile;
             OnPropertyChanged("PathToFileWithSubtitle");
         }
 
