@@ -9,8 +9,8 @@ namespace Sytemex.Converter.UI.Model
         protected override OutputFileParameters CreateConversionParameters(FileForConvert file, CVideoStreamInfo videoStream)
         {
             OutputFileParameters parameter = base.CreateConversionParameters(file, videoStream);
-            // Only 0 is replaced with 22050; -1 passes through.
-            if (parameter.AudioSampleRate == 0) parameter.AudioSampleRate = 22050;
+            // An unset (0) or Auto (-1) rate becomes 22050, a rate the flash output takes.
+            if (parameter.AudioSampleRate <= 0) parameter.AudioSampleRate = 22050;
             return parameter;
         }
         #endregion
