@@ -279,7 +279,8 @@ namespace CAVEditLib
             }
 
             /// <summary>
-            /// Reads ffmpeg's progress lines until it exits, then records how it ended.
+            /// Reads ffmpeg's progress lines until it exits, then records how it ended. Progress never
+            /// goes back and stays within the total, though ffmpeg's own time may jitter past it.
             /// </summary>
             private void Run(string logPath)
             {
@@ -291,7 +292,7 @@ namespace CAVEditLib
                     if (line.StartsWith("out_time_us=", StringComparison.Ordinal)
                         && long.TryParse(line.Substring(12), NumberStyles.Integer, CultureInfo.InvariantCulture, out time))
                         lock (_lock)
-                            _currentDuration = Math.Max(time, 0);
+                            _currentDuration = Math.Max(_currentDuration, Math.Min(time, _totalDuration));
                 }
                 _process.WaitForExit();
                 string error = errorRead.Result.Trim();
