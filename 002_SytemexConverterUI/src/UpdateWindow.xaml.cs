@@ -64,7 +64,7 @@ namespace Sytemex.Converter.UI
 
         private void Button_Click(object sender, RoutedEventArgs e)
         {
-            // The markup's only button dismisses the prompt as a "no".
+            // The second button dismisses the prompt as a "no".
             DialogResult = false;
         }
 
