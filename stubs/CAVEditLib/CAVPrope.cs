@@ -1,10 +1,13 @@
 // Stand-in for the COM converter library CAVEditLib: the probe that reads a media file's streams.
-// It does the work through ffprobe; it has no decoder, so seeking and pictures report failure.
+// It does the work through ffprobe, and grabs a frame at the seek time with one ffmpeg run.
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Text;
+using System.Windows.Forms;
 
 namespace CAVEditLib
 {
@@ -74,12 +77,15 @@ namespace CAVEditLib
         int FirstSubtitleStreamIndex { get; }
         CAudioStreamInfo get_AudioStreamInfos(int index);
         CSubtitleStreamInfo get_SubtitleStreamInfos(int index);
-        /// <summary>Seeks to a time in microseconds; false, as no decoder stands behind it.</summary>
+        /// <summary>
+        /// Keeps a time in microseconds for Decode; false when no file is loaded or the time lies
+        /// outside its duration. Every flag seeks the same way.
+        /// </summary>
         bool Seek(long time, CSeekFlag flag);
-        /// <summary>Decodes frames; false, as no decoder stands behind it.</summary>
+        /// <summary>Decodes the frame at the seek time (one frame, whatever the count).</summary>
         bool Decode(int count);
         CFrameInfo FrameInfo { get; }
-        /// <summary>The decoded picture; null, as nothing is decoded.</summary>
+        /// <summary>The decoded frame as an OLE picture; null when nothing is decoded.</summary>
         object CurrentPicture { get; }
     }
 
@@ -90,6 +96,8 @@ namespace CAVEditLib
         private readonly List<CSubtitleStreamInfo> _subtitleStreams = new List<CSubtitleStreamInfo>();
         private int _firstAudioStreamIndex = -1;
         private int _firstSubtitleStreamIndex = -1;
+        private long _seekTime;
+        private Image _picture;
 
         public string LastErrMsg { get; private set; }
         public string FileName { get; private set; }
@@ -155,6 +163,7 @@ namespace CAVEditLib
             _audioStreams.Clear();
             _subtitleStreams.Clear();
             _firstAudioStreamIndex = _firstSubtitleStreamIndex = -1;
+            SetPicture(null);
         }
 
         public int VideoStreamCount { get { return _videoStreams.Count; } }
@@ -186,22 +195,78 @@ namespace CAVEditLib
 
         public bool Seek(long time, CSeekFlag flag)
         {
-            return false;
+            SetPicture(null);
+            if (string.IsNullOrEmpty(FileName) || time < 0 || time > FileStreamInfo.Duration)
+                return false;
+            _seekTime = time;
+            return true;
         }
 
+        /// <summary>
+        /// Has ffmpeg write the frame at the seek time to a temporary BMP file and reads it back.
+        /// </summary>
         public bool Decode(int count)
         {
-            return false;
+            SetPicture(null);
+            if (string.IsNullOrEmpty(FileName))
+                return false;
+            string frameFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".bmp");
+            var args = new List<string> { "-v", "error", "-nostdin", "-y", "-ss", (_seekTime / 1000000d).ToString("0.######", CultureInfo.InvariantCulture) };
+            if (!string.IsNullOrEmpty(ForceFormat))
+                args.AddRange(new[] { "-f", ForceFormat });
+            args.AddRange(new[] { "-i", FileName, "-frames:v", "1", "-f", "image2", "-c:v", "bmp", frameFile });
+            try
+            {
+                FFmpeg.Run("ffmpeg", args);
+                if (!File.Exists(frameFile) || new FileInfo(frameFile).Length == 0)
+                    return false;
+                using (var frame = new Bitmap(frameFile))
+                    SetPicture(new Bitmap(frame));
+                return true;
+            }
+            catch (Exception ex)
+            {
+                LastErrMsg = ex.Message;
+                return false;
+            }
+            finally
+            {
+                File.Delete(frameFile);
+            }
         }
 
         public CFrameInfo FrameInfo
         {
-            get { return new CFrameInfo { PictureType = CPictureType.ptUnknown }; }
+            get { return new CFrameInfo { PictureType = _picture == null ? CPictureType.ptUnknown : CPictureType.ptDecoded }; }
         }
 
         public object CurrentPicture
         {
-            get { return null; }
+            get { return _picture == null ? null : PictureHost.ToIPicture(_picture); }
+        }
+
+        private void SetPicture(Image picture)
+        {
+            if (_picture != null)
+                _picture.Dispose();
+            _picture = picture;
+        }
+
+        /// <summary>
+        /// Gives access to AxHost's protected conversion of an image into an OLE picture. The class
+        /// is never created.
+        /// </summary>
+        private sealed class PictureHost : AxHost
+        {
+            private PictureHost()
+                : base(Guid.Empty.ToString())
+            {
+            }
+
+            internal static object ToIPicture(Image picture)
+            {
+                return GetIPictureDispFromPicture(picture);
+            }
         }
 
         private void AddStream(Dictionary<string, string> values, string prefix, int index)

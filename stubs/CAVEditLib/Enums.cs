@@ -28,11 +28,13 @@ namespace CAVEditLib
     }
 
     /// <summary>
-    /// Type of the decoded picture; ptUnknown when nothing is decoded.
+    /// Type of the decoded picture; ptUnknown when nothing is decoded, ptDecoded for a frame
+    /// ffmpeg gave.
     /// </summary>
     public enum CPictureType
     {
-        ptUnknown
+        ptUnknown,
+        ptDecoded
     }
 
     /// <summary>

@@ -1,7 +1,8 @@
 // Stand-in for the Windows shell's COM objects (Shell32): lists a folder's files through
-// System.IO. It knows no shell detail columns, so GetDetailsOf gives an empty string, as the
-// shell does for a file without that detail.
+// System.IO. Of the shell's detail columns it knows only the title (21), read with ffprobe; any
+// other column gives an empty string, as the shell does for a file without that detail.
 using System.Collections;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 
@@ -24,6 +25,8 @@ namespace Shell32
 
     public class Folder
     {
+        private const int TitleColumn = 21;
+
         private readonly string _path;
 
         internal Folder(string path)
@@ -36,9 +39,33 @@ namespace Shell32
             return new FolderItems(Directory.GetFileSystemEntries(_path).Select(x => new FolderItem2(x)).ToArray());
         }
 
+        /// <summary>
+        /// Column 21 is the media title tag; empty when the file has none or ffprobe can't read it.
+        /// </summary>
         public string GetDetailsOf(object item, int column)
         {
-            return string.Empty;
+            var file = item as FolderItem2;
+            if (column != TitleColumn || file == null)
+                return string.Empty;
+            var info = new ProcessStartInfo("ffprobe", "-v error -show_entries format_tags=title -of default=noprint_wrappers=1:nokey=1 \"" + file.Path.Replace("\"", "\\\"") + "\"")
+            {
+                UseShellExecute = false,
+                CreateNoWindow = true,
+                RedirectStandardOutput = true,
+            };
+            try
+            {
+                using (Process ffprobe = Process.Start(info))
+                {
+                    string title = ffprobe.StandardOutput.ReadToEnd().Trim();
+                    ffprobe.WaitForExit();
+                    return ffprobe.ExitCode == 0 ? title : string.Empty;
+                }
+            }
+            catch (System.ComponentModel.Win32Exception)
+            {
+                return string.Empty;
+            }
         }
     }
 

@@ -111,6 +111,7 @@ namespace Sytemex.Converter.UI.Model
                     bitmap.Save(image1.StreamSource, System.Drawing.Imaging.ImageFormat.Bmp);
                 }
 
+                image1.StreamSource.Position = 0;
                 image1.EndInit();
                 return image1;
             }

@@ -267,6 +267,7 @@ namespace Sytemex.Converter.UI.Utils
 			bi.StreamSource = new MemoryStream();
 			System.Drawing.Icon.ExtractAssociatedIcon(file)
 				.ToBitmap().Save(bi.StreamSource, System.Drawing.Imaging.ImageFormat.Png);
+			bi.StreamSource.Position = 0;
 			bi.EndInit();
 			return bi;
 		}

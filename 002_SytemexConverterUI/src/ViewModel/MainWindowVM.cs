@@ -61,7 +61,7 @@ namespace Sytemex.Converter.UI.ViewModel
         public double WindowHeight
         {
             get { return _windowHeight; }
-            internal set
+            set
             {
                 if (_windowHeight == value)
                     return;
