@@ -70,8 +70,8 @@ namespace Sytemex.Converter.UI
     private void ListFiles_FinishedDragging(Object sender, FinishedDraggingEventArgs e)
     {
       FileForConvert afterFile = e.AfterItem as FileForConvert;
-      // A null afterFile comes from a drop with no item above it; InsertFile decides where that
-      // lands.
+      // afterFile is the row under the drop line, or null for a drop below the last row;
+      // InsertFile decides where that lands.
       FilesController.Instance.InsertFile(_draggedItem, afterFile);
       // Clearing the drag state here re-enables the snapshot popup, which
       // VideoFileImage_MouseEnter suppresses while dragging.

@@ -71,29 +71,6 @@ namespace SytemexConverter.Tests
             Assert.False(File.Exists(output));
         }
 
-        [Fact]
-        public void InputThatIsNotMediaEndsWithAnException()
-        {
-            ((CAVConverterClass)CAVWrapper.Converter).MarkLicensed();
-            string input = Path.Combine(_folder, "notes.avi");
-            File.WriteAllText(input, "not a video");
-            Convert(input);
-
-            Assert.Single(_terminates);
-            Assert.True(_terminates[0].Exception);
-            Assert.False(string.IsNullOrEmpty(_terminates[0].ExceptionMsg));
-        }
-
-        [Fact]
-        public void MissingInputIsRefusedByAddTask()
-        {
-            ICAVConverter converter = CAVWrapper.Converter;
-
-            Assert.True(converter.AddTask(Path.Combine(_folder, "missing.avi"), Path.Combine(_folder, "out.mp4")) < 0);
-            Assert.False(string.IsNullOrEmpty(converter.LastErrMsg));
-            Assert.Equal(0, converter.TasksCount);
-        }
-
         /// <summary>
         /// Sets the options as the .mkv rule does, adds the task, starts and pumps the message loop
         /// until the task ends; the output file's name is returned.

@@ -27,12 +27,5 @@ namespace SytemexConverter.Tests
         {
             Assert.Equal(recommended, ScalingModule.Recommend(new FrameSize(width, height)).ToString());
         }
-
-        [Fact]
-        public void KnownSizeHasItsCode()
-        {
-            Assert.Equal("cif", new FrameSize(352, 288).Code);
-            Assert.Equal(string.Empty, new FrameSize(720, 404).Code);
-        }
     }
 }

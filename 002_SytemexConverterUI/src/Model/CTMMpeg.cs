@@ -14,8 +14,8 @@ namespace Sytemex.Converter.UI.Model
         {
             OutputFileParameters parameters = base.CreateConversionParameters(file, videoStream);
             // MPEG1 or MPEG2 from the preset is kept. Any other value, including empty, becomes
-            // "mpeg2video". The comparison is case-sensitive.
-            if (!((parameters.VideoEncoder == "MPEG1") || (parameters.VideoEncoder == "MPEG2")))
+            // "mpeg2video".
+            if (!((parameters.VideoEncoder == "mpeg1video") || (parameters.VideoEncoder == "mpeg2video")))
                 parameters.VideoEncoder = "mpeg2video";
             return parameters;
         }

@@ -115,6 +115,17 @@ namespace Sytemex.Converter.UI.Model
             _file.PercentConverted = value;
         }
 
+        /// <summary>
+        /// A new file starts unfinished at its first part and first try; the same file comes again
+        /// for each of its parts and retries.
+        /// </summary>
+        internal override void SetFileForConvert(FileForConvert file)
+        {
+            if (!ReferenceEquals(_file, file))
+                Reset();
+            base.SetFileForConvert(file);
+        }
+
         internal override void ResetState()
         {
             Reset();
@@ -129,6 +140,7 @@ namespace Sytemex.Converter.UI.Model
             _partsConverted = 0;
             _lastParams = null;
             _tryNumber = 1;
+            _isConversionComplete = false;
         }
 
         /// <summary>

@@ -131,13 +131,14 @@ namespace Sytemex.Converter.UI.Model
 
         #region List
         /// <summary>
-        /// Puts the file after the given one, or first when there is none.
+        /// Puts the file before the given one (the row under the drop line), or last when there is
+        /// none.
         /// </summary>
         public void InsertFile(FileForConvert file, FileForConvert after)
         {
             if (file == null)
                 return;
-            int index = after == null ? 0 : _fileForConvertCollection.IndexOf(after) + 1;
+            int index = after == null ? _fileForConvertCollection.Count : _fileForConvertCollection.IndexOf(after);
             _fileForConvertCollection.Insert(index, file);
         }
 

@@ -1,25 +1,10 @@
-using System;
-
 namespace Sytemex.Converter.UI.Model
 {
   /// <summary>
-  /// Update check, download and the product's web pages.
+  /// Update check, download and the product's web pages. Every caller uses WebManager itself, so
+  /// no member is called through this interface.
   /// </summary>
   public interface IWebManager
   {
-    Version NewExeVersion { get; }
-    Version OldExeVersion { get; }
-    string DownloadLocation { get; }
-    string Culture { get; }
-    Exception LastException { get; }
-    string HomeUrl { get; }
-    string HelpUrl { get; }
-    DateTime LastCheck { get; set; }
-
-    bool OpenHomeUrl();
-    bool OpenHelpUrl();
-    UpdateCheckStatus CheckUpdates(bool forced);
-    bool ThreadDownloadNewVersion();
-    bool DownloadNewVersion();
   }
 }

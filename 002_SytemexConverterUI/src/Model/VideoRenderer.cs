@@ -290,6 +290,8 @@ namespace Sytemex.Converter.UI.Model
 
             try
             {
+                // Clears a start time left in the shared input options by an earlier task.
+                _optionForm.InitInputOptions();
                 // A task manager is fetched for every file. ConvertStop and FinishConversion act
                 // on whichever one was set last.
                 _taskManager = ConversionTaskManager.GetTaskManager();
