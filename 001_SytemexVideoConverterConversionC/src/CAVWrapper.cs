@@ -150,15 +150,19 @@ namespace Sytemex.VideoConverter.ConversionCore
 
                 Logger.WriteInfo(String.Format(CultureInfo.InvariantCulture, "StartInfo: {0} : {1}", procInfo.FileName, procInfo.Arguments));
 
-                Process process = Process.Start(procInfo);
-                // Drain the redirected output before WaitForExit. If the child fills the output
-                // pipe while nobody reads it, the child blocks and the wait never returns.
-                while (!process.StandardOutput.EndOfStream)
-                    Logger.WriteInfo("Registration: " + process.StandardOutput.ReadLine());
+                using (Process process = Process.Start(procInfo))
+                {
+                    // Drain the redirected output before WaitForExit. If the child fills the output
+                    // pipe while nobody reads it, the child blocks and the wait never returns.
+                    while (!process.StandardOutput.EndOfStream)
+                        Logger.WriteInfo("Registration: " + process.StandardOutput.ReadLine());
 
-                process.WaitForExit();
+                    process.WaitForExit();
 
-                Logger.WriteInfo("Registration CAVEDITLIB complete.");
+                    // A nonzero exit code means regsvr32 could not register the library.
+                    res = process.ExitCode == 0;
+                    Logger.WriteInfo("Registration CAVEDITLIB complete, exit code " + process.ExitCode.ToString(CultureInfo.InvariantCulture) + ".");
+                }
             }
             catch (Exception ex)
             {

@@ -151,7 +151,7 @@ namespace Sytemex.Converter.UI
       try
       {
         // Guards against re-entry while the previous open is still in progress; the flag is
-        // cleared only after IsOpen is set.
+        // cleared after IsOpen is set, or when the open fails.
         if (_popupIsLoading) return;
         if (_popupForm.IsOpen && _popupForm.Visibility == Visibility.Visible) return;
         
@@ -206,6 +206,7 @@ namespace Sytemex.Converter.UI
       catch (Exception er)
       {
         Logger.Instance.WriteError("ShowImageVideoFilePopup()", "Error while constructing & showing popUp", er);
+        _popupIsLoading = false;
       }
     }
     private static double CalculatePopupHorizontalOffset(double windowLocationX, double listBoxItemLocationX)

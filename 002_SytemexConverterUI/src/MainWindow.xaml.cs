@@ -94,7 +94,7 @@ namespace Sytemex.Converter.UI
             {
                 if (!web.DownloadNewVersion())
                 {
-                    Logger.Instance.WriteError("Update", "Couldn't download new version. Exception: "+web.LastException.Message);
+                    Logger.Instance.WriteError("Update", "Couldn't download new version.", web.LastException);
                     return;
                 }
 
@@ -287,7 +287,8 @@ namespace Sytemex.Converter.UI
         {
             if (Config.Instance.HasChanged)
             {
-                WorkPanel.Children.Add(_languageChangedForm);
+                if (!WorkPanel.Children.Contains(_languageChangedForm))
+                    WorkPanel.Children.Add(_languageChangedForm);
                 Config.Instance.HasChanged = false;
             }
         }

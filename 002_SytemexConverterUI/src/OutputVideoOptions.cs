@@ -69,8 +69,8 @@ namespace Sytemex.Converter.UI
         /// <summary>
         /// Init clears the previous file's values first. Audio settings run after the video and
         /// format settings, so they replace the sample rate, channels and bitrate written by a
-        /// format rule. A format rule's audio codec stays unless a recognised custom encoder is
-        /// chosen.
+        /// format rule, but for .flv and .swf the rule then keeps only a rate those take. A format
+        /// rule's audio codec stays unless a recognised custom encoder is chosen.
         /// </summary>
         internal void SetOutputOptions(OutputFileParameters outputFileParameters)
         {
@@ -146,6 +146,9 @@ namespace Sytemex.Converter.UI
             options.AudioBitrate = parameters.GetAudioBitrate(_converter.AVPrope.FirstAudioStreamInfo.BitRate);
             options.AudioChannels = parameters.AudioChannels;
             options.AudioSampleRate = parameters.AudioSampleRate;
+            // The flash types take only some rates, so their rule checks the chosen rate again.
+            if (parameters.OutputFileType == ".flv" || parameters.OutputFileType == ".swf")
+                SetSpecialOutputOptionDependOnOutputFormat(options, parameters.OutputFileType);
             options.AudioVolume = parameters.AudioVolume;
 
             SetAudioCodec(options, parameters);

@@ -36,6 +36,12 @@ namespace SytemexConverter.Tests
             }
         }
 
+        [Fact]
+        public void ItemWithoutSettingsFindsNoSetting()
+        {
+            Assert.Null(new DeviceItemInfo().GetSettings("FileExtention"));
+        }
+
         private static object Read(Type type, string path)
         {
             using (XmlReader reader = XmlReader.Create(path))

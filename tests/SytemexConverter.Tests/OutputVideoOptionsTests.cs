@@ -67,6 +67,17 @@ namespace SytemexConverter.Tests
         }
 
         [Theory]
+        [InlineData(48000, 22050)]
+        [InlineData(11025, 11025)]
+        public void FlashOutputKeepsOnlyTheRatesItTakes(int sampleRate, int expected)
+        {
+            OutputFileParameters parameters = Parameters(".swf");
+            parameters.AudioSampleRate = sampleRate;
+
+            Assert.Equal(expected, SetOutputOptions(parameters).AudioSampleRate);
+        }
+
+        [Theory]
         [InlineData(true, "libx264", "aac", "libx264", "libx264-default", "libfaac")]
         [InlineData(true, "mpeg4", "Ac3", "mpeg4", null, "ac3")]
         [InlineData(true, "mpeg4", "FLAC", "mpeg4", null, "flac")]

@@ -60,10 +60,10 @@ namespace Sytemex.Converter.UI.Controls
                     return _adornerLayer;
 
                 // The layer is looked up once and cached, which needs the control to already sit
-                // in a tree with an adorner decorator; the getter then re-reads the property so a
-                // null lookup is not cached.
+                // in a tree with an adorner decorator; a null lookup is returned as it is and not
+                // cached, so a later call looks again.
                 _adornerLayer = AdornerLayer.GetAdornerLayer(this);
-                return AdornerLayer;
+                return _adornerLayer;
             }
         }
         public bool IsDragging
@@ -169,6 +169,10 @@ namespace Sytemex.Converter.UI.Controls
             if (e.LeftButton == MouseButtonState.Pressed)
             {
                 _dragging = true;
+                // A press on the item that is already selected raises no selection change, so the
+                // selection is cleared and the list's own click selects the item again.
+                if (SelectedItem != null && GetItemByPoint(e.GetPosition(this)) == SelectedItem)
+                    SelectedIndex = -1;
             }
         }
 

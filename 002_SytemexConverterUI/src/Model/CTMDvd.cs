@@ -42,7 +42,8 @@ namespace Sytemex.Converter.UI.Model
 
         private void CreateFolderStructure()
         {
-            // Without the bundled tool, the converted file is left as it is.
+            // Without the bundled tool, or when a run of it fails, the converted file is left as
+            // it is.
             if (File.Exists(_dvdauthorExe))
             {
                 // The first run adds the converted file as a title to the folder.
@@ -53,7 +54,8 @@ namespace Sytemex.Converter.UI.Model
                                           _file.FileInfoResultConvert.FullName);
                 using (var process = CreateDvdAuthorProcess(arguments))
                 {
-                    StartWaitUntilProcessFinishes(process);
+                    if (!StartWaitUntilProcessFinishes(process))
+                        return;
                 }
 
                 // The second run writes the table of contents for that folder; it must come after
@@ -62,7 +64,8 @@ namespace Sytemex.Converter.UI.Model
                 arguments = string.Format(CultureInfo.InvariantCulture, arguments, dvdNewFileName);
                 using (var process = CreateDvdAuthorProcess(arguments))
                 {
-                    StartWaitUntilProcessFinishes(process);
+                    if (!StartWaitUntilProcessFinishes(process))
+                        return;
                 }
 
                 // The plain converted file is deleted once the folder exists, and the result is
@@ -76,33 +79,45 @@ namespace Sytemex.Converter.UI.Model
 
         /// <summary>
         /// Blocks the caller until dvdauthor's output stream ends, logging each line it prints.
+        /// Returns true when dvdauthor started and exited with code 0.
         /// </summary>
-        private static void StartWaitUntilProcessFinishes(Process process)
+        private static bool StartWaitUntilProcessFinishes(Process process)
         {
             var hasFinished = false;
+            var succeeded = false;
             //start another thread
             var thread = new Thread(delegate()
                                         {
-                                            //start the process
-                                            process.Start();
-
-                                            Logger.Instance.WriteInfo("Finishing dvd folder structure creation...");
-                                            // Reading stdout to its end also keeps the redirected
-                                            // pipe from filling up.
-                                            while (!process.StandardOutput.EndOfStream)
+                                            try
                                             {
-                                                Logger.Instance.WriteInfo(process.StandardOutput.ReadLine());
+                                                //start the process
+                                                process.Start();
+
+                                                Logger.Instance.WriteInfo("Finishing dvd folder structure creation...");
+                                                // Reading stdout to its end also keeps the redirected
+                                                // pipe from filling up.
+                                                while (!process.StandardOutput.EndOfStream)
+                                                {
+                                                    Logger.Instance.WriteInfo(process.StandardOutput.ReadLine());
+                                                }
+                                                process.WaitForExit();
+                                                succeeded = process.ExitCode == 0;
+                                            }
+                                            catch (Exception ex)
+                                            {
+                                                Logger.Instance.WriteError("CTMDvd.StartWaitUntilProcessFinishes()", "dvdauthor failed", ex);
                                             }
 
                                             //you know that a process has finished running
-                                            hasFinished = true;
+                                            Volatile.Write(ref hasFinished, true);
                                         });
             thread.Start();
 
             //wait until process has finished
-            while (!hasFinished)
+            while (!Volatile.Read(ref hasFinished))
             {
             }
+            return succeeded;
         }
 
         private static Process CreateDvdAuthorProcess(string parameters)

@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using System.IO;
+using System.Linq;
 using System.Globalization;
 using Sytemex.Converter.UI.Utils;
 
@@ -302,9 +303,11 @@ namespace Sytemex.Converter.UI.Model
 			}
 
 			DirectoryInfo dir = splitFile.Directory;
-			FileInfo[] parts = dir.GetFiles();
+			// Pieces are named file_N.mpg, so ordering by name length, then by name, puts them in
+			// number order: file_2 before file_10.
+			FileInfo[] parts = dir.GetFiles().OrderBy(x => x.Name.Length).ThenBy(x => x.Name, StringComparer.Ordinal).ToArray();
 			// FileMode.Create truncates the target. Every other file in the folder is appended in
-			// the order GetFiles returns.
+			// that order.
 			using (FileStream output = new FileStream(splitFile.FullName, FileMode.Create, FileAccess.Write))
 			{
 				foreach (FileInfo file in parts)

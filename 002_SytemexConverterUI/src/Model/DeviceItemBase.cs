@@ -101,7 +101,7 @@ namespace Sytemex.Converter.UI.Model
         }
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return Name == null ? 0 : Name.GetHashCode();
         }
         public override string ToString()
         {

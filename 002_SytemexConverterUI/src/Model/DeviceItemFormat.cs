@@ -233,12 +233,13 @@ namespace Sytemex.Converter.UI.Model
         }
 
         /// <summary>
-        /// Reads the first file in the list; returns 0 when the collection is null or the first
-        /// entry is null or empty. Indexing [0] assumes the collection has at least one entry.
+        /// Reads the first file in the list; returns 0 when the collection is null or empty, or the
+        /// first entry is null or empty.
         /// </summary>
         private static int GetOriginalWidth()
         {
             if (FilesController.Instance.FileForConvertCollection != null
+               && FilesController.Instance.FileForConvertCollection.Count > 0
                && FilesController.Instance.FileForConvertCollection[0] != null
                && FilesController.Instance.FileForConvertCollection[0].IsNotEmpty)
                 return FilesController.Instance.FileForConvertCollection[0].VideoOriginalWidth;
@@ -249,6 +250,7 @@ namespace Sytemex.Converter.UI.Model
         private static int GetOriginalHeight()
         {
             if (FilesController.Instance.FileForConvertCollection != null
+               && FilesController.Instance.FileForConvertCollection.Count > 0
                && FilesController.Instance.FileForConvertCollection[0] != null
                && FilesController.Instance.FileForConvertCollection[0].IsNotEmpty)
                 return FilesController.Instance.FileForConvertCollection[0].VideoOriginalHeight;

@@ -30,10 +30,10 @@ namespace Sytemex.Converter.UI.Model
 		/// </summary>
 		public ReadOnlyCollection<DeviceSetting> Settings
 		{
-			// Throws if no setting has been added yet, because the array is still null.
+			// Empty while no setting has been added or read.
 			get
 			{
-				return new ReadOnlyCollection<DeviceSetting>( _settings );
+				return new ReadOnlyCollection<DeviceSetting>( _settings ?? new DeviceSetting[0] );
 			}
 		}
 

@@ -56,8 +56,16 @@ namespace Sytemex.Converter.UI.Model
                 foreach (string fileName in fileNames)
                 {
                     // Stop is checked before each file. Once it is set, the remaining files are
-                    // skipped but the loop still completes and FinishedAdding still runs.
-                    if (!Stop) ProcessInputFile(fileName);
+                    // skipped but the loop still completes and FinishedAdding still runs. A file
+                    // that can't be read is logged and skipped in the same way.
+                    try
+                    {
+                        if (!Stop) ProcessInputFile(fileName);
+                    }
+                    catch (Exception ex)
+                    {
+                        Logger.Instance.WriteError("AddFiles()", "Error reading file '" + fileName + "': ", ex);
+                    }
                 }
                 FinishedAdding();
             }

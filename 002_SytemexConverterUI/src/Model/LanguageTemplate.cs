@@ -46,12 +46,11 @@ namespace Sytemex.Converter.UI.Model
       }
 
       /// <summary>
-      /// The hash comes from the object reference, not from ISOCode. Templates that are equal by
-      /// Equals can hash differently, so dictionary and set lookups by value may miss.
+      /// The hash comes from ISOCode, as Equals does.
       /// </summary>
       public override int GetHashCode()
       {
-          return base.GetHashCode();
+          return ISOCode == null ? 0 : ISOCode.GetHashCode();
       }
     }
 }

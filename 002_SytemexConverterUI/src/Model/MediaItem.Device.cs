@@ -411,13 +411,12 @@ namespace Sytemex.Converter.UI.Model
 			{
 				return false;
 			}
-			// Devices are equal when their names match, but GetHashCode stays reference based, so
-			// two equal devices can have different hashes in a dictionary or set.
+			// Devices are equal when their names match, and GetHashCode hashes the name too.
 			return ( this.DeviceName == other.DeviceName );
 		}
 		public override int  GetHashCode()
 		{
-			return base.GetHashCode();
+			return DeviceName == null ? 0 : DeviceName.GetHashCode();
 		}
 
 		public override string ToString()

@@ -106,6 +106,7 @@ namespace Sytemex.Converter.UI.Model
                 var image1 = new BitmapImage();
                 image1.BeginInit();
                 image1.StreamSource = new MemoryStream();
+                using (image)
                 using (var bitmap = new Bitmap(image, imageSize))
                 {
                     bitmap.Save(image1.StreamSource, System.Drawing.Imaging.ImageFormat.Bmp);

@@ -273,7 +273,6 @@ namespace Sytemex.Converter.UI.Model
 
         private void InitConversionTask(FileForConvert file)
         {
-            Logger.Instance.WriteInfo("AddTask", "Adding file for conversion: \"" + file.FileInfo.FullName + "\"");
             if (_converter == null)
                 return;
             if (file.FileInfo == null)
@@ -281,6 +280,7 @@ namespace Sytemex.Converter.UI.Model
                 Logger.Instance.WriteError("VideoRender.AddTask()", "Try to add file for conversion with corrupted fileInfo");
                 return;
             }
+            Logger.Instance.WriteInfo("AddTask", "Adding file for conversion: \"" + file.FileInfo.FullName + "\"");
             
             if (!_converter.AVPrope.LoadFile(file.FileInfo.FullName, ""))
             {

@@ -111,7 +111,7 @@ namespace Sytemex.Converter.UI.Model
     /// </returns>
     public UpdateCheckStatus CheckUpdates(bool forced)
     {
-      string versionpath = String.Format(CultureInfo.InvariantCulture, "http://{0}.examplevendor.example/ver.xml", PRODUCT_NAME);
+      string versionpath = String.Format(CultureInfo.InvariantCulture, "https://{0}.examplevendor.example/ver.xml", PRODUCT_NAME);
       
       Logger.Instance.WriteInfo("WebManager.CheckUpdates() path: " + versionpath);
 
@@ -192,14 +192,18 @@ namespace Sytemex.Converter.UI.Model
 
       try
       {
+        // The program that is started after the download is taken over HTTPS only.
+        if (new Uri(NewExePath).Scheme != Uri.UriSchemeHttps)
+          throw new WebException("The new version is not offered over HTTPS: " + NewExePath);
+
         DownloadLocation = System.IO.Path.GetTempPath() + System.IO.Path.GetFileName(NewExePath);
 
         int tries = 3;
         long fileSize;
         using (WebClient webClient = new WebClient())
         {
-          webClient.OpenRead(NewExePath);
-          fileSize = Convert.ToInt64(webClient.ResponseHeaders["Content-Length"], CultureInfo.InvariantCulture);
+          using (webClient.OpenRead(NewExePath))
+            fileSize = Convert.ToInt64(webClient.ResponseHeaders["Content-Length"], CultureInfo.InvariantCulture);
 
           while(tries-- > 0) 
           {

@@ -26,12 +26,12 @@ namespace Sytemex.Converter.UI.Skins
             {
                 ManifestResourceInfo resourceInfo = assembly.GetManifestResourceInfo(resourceName);
                 // Resources kept in another assembly are skipped, and only this assembly's own
-                // streams are read.
+                // .resources streams are read; other embedded files, such as fonts, are left.
                 if (resourceInfo.ResourceLocation
-                    != ResourceLocation.ContainedInAnotherAssembly)
+                    != ResourceLocation.ContainedInAnotherAssembly
+                    && resourceName.EndsWith(".resources", StringComparison.OrdinalIgnoreCase))
                 {
                     // Each remaining manifest resource is read as a .resources file.
-                    // ResourceReader throws on a stream in any other format.
                     Stream stream = assembly.GetManifestResourceStream(resourceName);
                     using (ResourceReader reader = new ResourceReader(stream))
                     {

@@ -118,7 +118,8 @@ namespace Sytemex.Converter.UI.Utils
 			if (e == null || e.Data == null)
 				return new string[0];
 			var retValue = new List<string>();
-			var files = e.Data.GetData(DataFormats.FileDrop) as string[];
+			// Data that holds no files, such as dragged text, gives no names.
+			var files = e.Data.GetData(DataFormats.FileDrop) as string[] ?? new string[0];
 			var identFils = IdentifyFiles(files);
 			var identFolders = IdentifyFolders(files);
 
@@ -265,8 +266,9 @@ namespace Sytemex.Converter.UI.Utils
 			BitmapImage bi = new BitmapImage();
 			bi.BeginInit();
 			bi.StreamSource = new MemoryStream();
-			System.Drawing.Icon.ExtractAssociatedIcon(file)
-				.ToBitmap().Save(bi.StreamSource, System.Drawing.Imaging.ImageFormat.Png);
+			using (System.Drawing.Icon icon = System.Drawing.Icon.ExtractAssociatedIcon(file))
+			using (System.Drawing.Bitmap bitmap = icon.ToBitmap())
+				bitmap.Save(bi.StreamSource, System.Drawing.Imaging.ImageFormat.Png);
 			bi.StreamSource.Position = 0;
 			bi.EndInit();
 			return bi;

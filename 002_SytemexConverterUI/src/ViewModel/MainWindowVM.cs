@@ -288,11 +288,11 @@ namespace Sytemex.Converter.UI.ViewModel
             _topNormal = _mainWindow.Top;
             _heightNormal = WindowHeight;
 
-            // The window is moved up by the shadow margin and made two margins taller than the
-            // working area, so the drop-shadow border falls just outside the screen edges; e.g. a
-            // 1040 px working area gives a height of 1070 with Top at -15.
-            _mainWindow.Top = -_deltaShadow;
+            // The window is moved up to the shadow margin above its screen's working area and made
+            // two margins taller than it, so the drop-shadow border falls just outside the screen
+            // edges; e.g. a 1040 px working area at 0 gives a height of 1070 with Top at -15.
             var rectangle = GetCurrentScreenWorkingArea();
+            _mainWindow.Top = rectangle.Top - _deltaShadow;
             WindowHeight = rectangle.Height + 2 * _deltaShadow;
 
             // Button MAximize
