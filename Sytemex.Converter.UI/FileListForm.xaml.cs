@@ -111,8 +111,7 @@ namespace Sytemex.Converter.UI
       _lastBtn = btn;
       _lastFileForConvert = fileForConvert;
       Popup popupForm = new Popup();
-      var subtitleCotnrol = new SubtitleForm(fileForConvert, this);
-      popupForm.Child = subtitleCotnrol;
+      popupForm.Child = new SubtitleForm(fileForConvert, this);
       popupForm.StaysOpen = false;
       popupForm.AllowsTransparency = true;
       popupForm.PlacementTarget = btn;
@@ -136,14 +135,14 @@ namespace Sytemex.Converter.UI
       if (IsDragging()) return;
       if (Model.Config.IsAudio) return;
 
-      Image i = sender as Image;
-      if (i == null) return;
-      if (i.DataContext == null || !(i.DataContext is FileForConvert)) return;
-      FileForConvert f = i.DataContext as FileForConvert;
+      Image image = sender as Image;
+      if (image == null) return;
+      if (image.DataContext == null || !(image.DataContext is FileForConvert)) return;
+      FileForConvert file = image.DataContext as FileForConvert;
 
-      Logger.Instance.WriteInfo(String.Format(CultureInfo.InvariantCulture, "Mouse enter. {0}", f.FileInfo.FullName));
+      Logger.Instance.WriteInfo(String.Format(CultureInfo.InvariantCulture, "Mouse enter. {0}", file.FileInfo.FullName));
 
-      ShowImageVideoFilePopup(i, f);
+      ShowImageVideoFilePopup(image, file);
     }
 
     private void ShowImageVideoFilePopup(Image videoFrameImage, FileForConvert fileForConvert)
@@ -165,33 +164,31 @@ namespace Sytemex.Converter.UI
           Border fileItemWrapper = videoFrameImage.Parent as Border;
           Point imagePoint = videoFrameImage.PointToScreen(new Point(0, 0));
           Point borderPoint = new Point(0, 0);
-          bool isBorder = false;
           if (fileItemWrapper != null)
           {
-            isBorder = true;
             borderPoint = fileItemWrapper.PointToScreen(new Point(0, 0));
           }
           Logger.Instance.WriteInfo("ShowImageVideoFilePopup()", "Image location: " + imagePoint.ToString());
-          if (isBorder) Logger.Instance.WriteInfo("ShowImageVideoFilePopup()", "Border location: " + borderPoint.ToString());
+          if (fileItemWrapper != null) Logger.Instance.WriteInfo("ShowImageVideoFilePopup()", "Border location: " + borderPoint.ToString());
           Logger.Instance.WriteInfo("ShowImageVideoFilePopup()", "Form left: " + AppVM.Instance.CalcLeftForWindow().ToString(CultureInfo.InvariantCulture));
           
           // The popup is placed relative to the list item container rather than the image, so its
           // offset is measured from the item's left edge.
-          var tbi = (lstFiles.ItemContainerGenerator.ContainerFromItem(fileForConvert)as UIElement);
-          Point tbp = tbi.PointToScreen(new Point(0,0));
+          var itemContainer = lstFiles.ItemContainerGenerator.ContainerFromItem(fileForConvert) as UIElement;
+          Point itemLocation = itemContainer.PointToScreen(new Point(0,0));
 
-          Logger.Instance.WriteInfo("ShowImageVideoFilePopup()", "Element location: {0} x {1}", tbp.X,tbp.Y);
+          Logger.Instance.WriteInfo("ShowImageVideoFilePopup()", "Element location: {0} x {1}", itemLocation.X,itemLocation.Y);
 
           // Calc popup location. We should to prevent placing popup outside of main window. If
           // popup has been placed by mouse - it could be showed outside of window.
           _popupForm.Placement = PlacementMode.Relative;
-          _popupForm.PlacementTarget = tbi;
+          _popupForm.PlacementTarget = itemContainer;
           _popupForm.VerticalOffset = -25;
          _popupForm.FlowDirection = AppVM.FlowDirection;
          // The horizontal correction is applied only for left-to-right layouts; right-to-left
          // keeps the previous offset.
          if (_popupForm.FlowDirection == FlowDirection.LeftToRight)
-            _popupForm.HorizontalOffset = CalculatePopupHorizontalOffset(AppVM.Instance.CalcLeftForWindow(), tbp.X);
+            _popupForm.HorizontalOffset = CalculatePopupHorizontalOffset(AppVM.Instance.CalcLeftForWindow(), itemLocation.X);
 
           _popupForm.DataContext = new ImageTypeVideoFormVM(fileForConvert);
           // The handler is detached again in TapePopupForm_Closed and ClosePopup, so each open
@@ -234,8 +231,6 @@ namespace Sytemex.Converter.UI
 
       try
       {
-        bool yes = false;
-
         Logger.Instance.WriteInfo("ShowImageVideoFilePopup.Opened()");
         Logger.Instance.WriteInfo("ShowImageVideoFilePopup.Opened() " + p.HorizontalOffset + "x" + p.VerticalOffset);
 
@@ -246,11 +241,8 @@ namespace Sytemex.Converter.UI
         if (AppVM.Instance.MainFormIsVisible == false)
         {
           Logger.Instance.WriteInfo("ShowImageVideoFilePopup.Opened() MainForm invisible");
-          yes = true;
-        }
-
-        if (yes)
           ClosePopup(p);
+        }
       }
       catch (Exception er)
       {

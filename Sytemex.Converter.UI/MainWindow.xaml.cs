@@ -77,13 +77,11 @@ namespace Sytemex.Converter.UI
 
         private void SetFormCentered()
         {
-            int dx = System.Windows.Forms.Screen.PrimaryScreen.WorkingArea.Height;
-            int dy = System.Windows.Forms.Screen.PrimaryScreen.WorkingArea.Width;
+            int screenHeight = System.Windows.Forms.Screen.PrimaryScreen.WorkingArea.Height;
+            int screenWidth = System.Windows.Forms.Screen.PrimaryScreen.WorkingArea.Width;
 
-            double h = Height;
-            double w = Width;
-            Top = (dx - h) / 2;
-            Left = (dy - w) / 2;
+            Top = (screenHeight - Height) / 2;
+            Left = (screenWidth - Width) / 2;
         }
 
         private void DownloadNewVersion()
@@ -111,20 +109,20 @@ namespace Sytemex.Converter.UI
 
 		#region Sizing
 
-		private bool _isWiden = false;
+		private bool _isResizing = false;
 		private double _deltaY = 0;
 
 		private void SizeRectangle_MouseMove(object sender, MouseEventArgs e)
 		{
-			if (_isWiden)
+			if (_isResizing)
 			{				
 				SizeRectangle.CaptureMouse();
 				double y = e.GetPosition(this).Y;
-				double tmp = y + _deltaY;
+				double newHeight = y + _deltaY;
 
-				if (tmp >= _mainWindowVM.MinHeight)
+				if (newHeight >= _mainWindowVM.MinHeight)
 				{
-					_mainWindowVM.WindowHeight = tmp;
+					_mainWindowVM.WindowHeight = newHeight;
 				}
 				else
 				{
@@ -135,14 +133,14 @@ namespace Sytemex.Converter.UI
 
 		private void SizeRectangle_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
 		{
-			_isWiden = false;
+			_isResizing = false;
 			SizeRectangle.ReleaseMouseCapture();
 			_deltaY = 0;
 		}
 
 		private void SizeRectangle_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
 		{
-			_isWiden = true;
+			_isResizing = true;
             double y = e.GetPosition(this).Y;
 			_deltaY = Height - y;
 		}
@@ -367,19 +365,19 @@ namespace Sytemex.Converter.UI
 
 		public static bool ShowUpdateDialog(string version, Window owner)
 		{
-			UpdateWindow uw = new UpdateWindow();
-			uw.Version = version;
-			uw.Owner = owner;
+			UpdateWindow updateWindow = new UpdateWindow();
+			updateWindow.Version = version;
+			updateWindow.Owner = owner;
 
 			string prevTitle = "";
             
 			if (owner != null)
 			{
 				prevTitle = owner.Title;
-				owner.Title = uw.Title;
+				owner.Title = updateWindow.Title;
 			}
 
-			bool res = uw.ShowDialog() ?? false;
+			bool res = updateWindow.ShowDialog() ?? false;
 
 			if (owner != null)
 				owner.Title = prevTitle;
@@ -443,9 +441,9 @@ namespace Sytemex.Converter.UI
 
             int lastIndex = WorkPanel.Children.Count;
 
-            WorkForm form2 = WorkPanel.Children[lastIndex-1] as WorkForm;
-            if (form2 != null)
-                form2.RefreshFocus();
+            WorkForm workForm = WorkPanel.Children[lastIndex-1] as WorkForm;
+            if (workForm != null)
+                workForm.RefreshFocus();
         }
 
         internal void CloseFileAlertForm()

@@ -124,7 +124,7 @@ namespace Sytemex.Converter.UI
             if (parameters.IsAudioOnly)
                 return;
 
-            SetVideoCodecLight(options, parameters);
+            SetCodecs(options, parameters);
 
             // Null or -1 leaves the rate to the converter. The value is written with the invariant
             // culture so 29.97 stays "29.97" in any locale.
@@ -164,9 +164,7 @@ namespace Sytemex.Converter.UI
         {   
             if (frameSize != null)
             {
-                string code = string.IsNullOrEmpty(frameSize.Code) ? frameSize.Width +"x" + frameSize.Height : frameSize.Code;
-
-                outputOptions.FrameSize = code;
+                outputOptions.FrameSize = string.IsNullOrEmpty(frameSize.Code) ? frameSize.Width +"x" + frameSize.Height : frameSize.Code;
 
                 if (frameSize.FrameAspectRatio != null)
                     outputOptions.FrameAspectRatio = frameSize.FrameAspectRatio.AspectRatioString;
@@ -198,8 +196,7 @@ namespace Sytemex.Converter.UI
         {
             if (outputFileParameters.IsCustom && (!string.IsNullOrEmpty(outputFileParameters.AudioEncoder)))
             {
-                var audio = outputFileParameters.AudioEncoder.ToUpperInvariant();
-                switch (audio)
+                switch (outputFileParameters.AudioEncoder.ToUpperInvariant())
                 {
                     case "AAC":
                         outputOptions.AudioCodec = "libfaac";
@@ -225,7 +222,7 @@ namespace Sytemex.Converter.UI
         /// Custom settings take the encoder name as given. Otherwise codecs come from the output
         /// file type.
         /// </summary>
-        private static void SetVideoCodecLight(ICOutputOptions outputOptions, OutputFileParameters outputFileParameters)
+        private static void SetCodecs(ICOutputOptions outputOptions, OutputFileParameters outputFileParameters)
         {
             if(outputFileParameters.IsCustom)
                 SetCodecSettingsCustom(outputOptions, outputFileParameters);

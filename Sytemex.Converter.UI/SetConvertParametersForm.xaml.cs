@@ -42,14 +42,11 @@ namespace Sytemex.Converter.UI
             VideoRenderer.Instance.IsNeedJoinFiles = _viewModel.ShouldSplitFiles;
             using (FolderBrowserDialog folderBrowserDialog = new FolderBrowserDialog())
             {
-                // Only used when the user confirms, and then replaced by the chosen path.
-                string directory = Environment.CurrentDirectory;
                 // On cancel the output directory and the current form stay unchanged, while
                 // IsNeedJoinFiles has already been updated.
                 if (folderBrowserDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
-                    directory = folderBrowserDialog.SelectedPath;
-                    VideoRenderer.Instance.OutputDirectory = directory;
+                    VideoRenderer.Instance.OutputDirectory = folderBrowserDialog.SelectedPath;
                     AppVM.Instance.SetConvertForm();
                 }
             }

@@ -185,16 +185,14 @@ namespace Sytemex.VideoConverter.ConversionCore
             for (int i = 0; i < _converter.TasksCount; i++)
             {
                 //Task Info
-                ICProgressInfo info = null;
-                info = _converter.get_ProgressInfo(i);
+                ICProgressInfo info = _converter.get_ProgressInfo(i);
 
                 //пробрасываем Progress наружу
                 if (OnProgressInfo != null)
                     OnProgressInfo(info);
 
                 //уведомление о сбое
-                ICTerminateInfo tinfo = null;
-                tinfo = _converter.get_TerminateInfo(i);
+                ICTerminateInfo tinfo = _converter.get_TerminateInfo(i);
                 // A null terminate info means this task has not failed, so no event is raised for
                 // it.
                 if (tinfo != null && OnTerminateInfo != null)
@@ -216,9 +214,7 @@ namespace Sytemex.VideoConverter.ConversionCore
             _isLoadedAVLib = _converter.AVLibLoaded();
             if (!_isLoadedAVLib)
             {
-                string libPath = null;
-                libPath = AppDomain.CurrentDomain.BaseDirectory;
-                libPath += LIBAV_PATH;
+                string libPath = AppDomain.CurrentDomain.BaseDirectory + LIBAV_PATH;
                 _isLoadedAVLib = _converter.LoadAVLib(libPath);
                 if (!_isLoadedAVLib)
                 {
