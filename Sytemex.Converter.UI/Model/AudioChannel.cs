@@ -61,19 +61,16 @@ namespace Sytemex.Converter.UI.Model
 		#region private methods
 
 		/// <summary>
-		/// private Unitility method to store these AudioChannels in a list
-		/// returns a List with list of strings
+		/// private utility method to store these AudioChannels in a list
 		/// </summary>
 		private static List<AudioChannel> GetCollection()
 		{
-			// Get List with these AudioChannels as List of strings. 
-			List<AudioChannel> lstFrameSize = new List<AudioChannel>
+			return new List<AudioChannel>
 				{
 					_audioChannelAuto,
 					new AudioChannel( "Mono", 1),
 					new AudioChannel( "Stereo", 2),
 				};
-			return lstFrameSize;
 		}
 
 		#endregion // private methods

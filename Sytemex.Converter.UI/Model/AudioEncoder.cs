@@ -66,7 +66,7 @@ namespace Sytemex.Converter.UI.Model
 
 		private static List<AudioEncoder> GetCollection()
 		{
-			List<AudioEncoder> lstAudioEncoder = new List<AudioEncoder>
+			return new List<AudioEncoder>
 				{
 					_audioEncoderAuto,
 					new AudioEncoder( "AAC", "AAC"),
@@ -74,7 +74,6 @@ namespace Sytemex.Converter.UI.Model
 					new AudioEncoder( "FLAC", "FLAC"),
 					new AudioEncoder( "MP3", "MP3"),
 				};
-			return lstAudioEncoder;
 		}
 
 		#endregion // private methods

@@ -56,7 +56,7 @@ namespace Sytemex.Converter.UI.Model
 
 		private static List<AudioSampleRate> GetCollection()
 		{
-			List<AudioSampleRate> lstSampleRate = new List<AudioSampleRate>
+			return new List<AudioSampleRate>
 				{
 					_audioSampleRateAuto,
 					new AudioSampleRate( "8000 Hz", 8000),
@@ -64,7 +64,6 @@ namespace Sytemex.Converter.UI.Model
 					new AudioSampleRate( "44100 Hz", 44100),
 					new AudioSampleRate( "48000 Hz", 48000),
 				};
-			return lstSampleRate;
 		}
 
 		#endregion // private methods

@@ -23,7 +23,7 @@ namespace Sytemex.Converter.UI.Model
 			parameters.AudioChannels = 1;
 			if ( parameters.AudioSampleRate ==0 || parameters.AudioSampleRate==-1)
 				parameters.AudioSampleRate = 8000;
-			if (parameters.AudioBitrate == 0 || parameters.AudioBitrate == -1)
+			if (parameters.AudioBitrate == 0 || parameters.AudioBitrate == OutputFileParameters.AUDIO_BITRATE_AUTO)
 				parameters.AudioBitrate = 7400;
 
 		}

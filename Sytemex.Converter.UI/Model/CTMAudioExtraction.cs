@@ -17,8 +17,7 @@ namespace Sytemex.Converter.UI.Model
             converter.OutputOptions.FileName = fileName;
 
 			// Set sample rate
-			int sampleRate = Utils.Helpers.GetCorrectSampleRate(converter.AVPrope.FirstAudioStreamInfo.SampleRate);
-			converter.OutputOptions.AudioSampleRate = sampleRate;
+			converter.OutputOptions.AudioSampleRate = Utils.Helpers.GetCorrectSampleRate(converter.AVPrope.FirstAudioStreamInfo.SampleRate);
 
 			// Set channels
 			converter.OutputOptions.AudioChannels = converter.AVPrope.FirstAudioStreamInfo.Channels;

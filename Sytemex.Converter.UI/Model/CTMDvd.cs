@@ -48,9 +48,9 @@ namespace Sytemex.Converter.UI.Model
             {
                 // The first run adds the converted file as a title to the folder.
                 var arguments = "-t -o \"{0}\" -f \"{1}\"";
-                var dvdNewFileName = GetDvdFolderName();
+                var dvdFolderPath = GetDvdFolderName();
 
-                arguments = string.Format(CultureInfo.InvariantCulture, arguments, dvdNewFileName,
+                arguments = string.Format(CultureInfo.InvariantCulture, arguments, dvdFolderPath,
                                           _file.FileInfoResultConvert.FullName);
                 using (var process = CreateDvdAuthorProcess(arguments))
                 {
@@ -61,7 +61,7 @@ namespace Sytemex.Converter.UI.Model
                 // The second run writes the table of contents for that folder; it must come after
                 // the title run.
                 arguments = "-T -o \"{0}\"";
-                arguments = string.Format(CultureInfo.InvariantCulture, arguments, dvdNewFileName);
+                arguments = string.Format(CultureInfo.InvariantCulture, arguments, dvdFolderPath);
                 using (var process = CreateDvdAuthorProcess(arguments))
                 {
                     if (!StartWaitUntilProcessFinishes(process))
@@ -70,10 +70,9 @@ namespace Sytemex.Converter.UI.Model
 
                 // The plain converted file is deleted once the folder exists, and the result is
                 // repointed to the folder.
-                var prevFile = _file.FileInfoResultConvert;
-                prevFile.Delete();
+                _file.FileInfoResultConvert.Delete();
 
-                _file.FileInfoResultConvert = new FileInfo(dvdNewFileName);
+                _file.FileInfoResultConvert = new FileInfo(dvdFolderPath);
             }
         }
 
@@ -127,8 +126,7 @@ namespace Sytemex.Converter.UI.Model
             processStartInfo.UseShellExecute = false;
             processStartInfo.WorkingDirectory = _dvdauthorLocation;
             processStartInfo.RedirectStandardOutput = true;
-            var process = new Process { StartInfo = processStartInfo };
-            return process;
+            return new Process { StartInfo = processStartInfo };
         }
 
         /// <summary>
@@ -137,7 +135,7 @@ namespace Sytemex.Converter.UI.Model
         /// </summary>
         private string GetDvdFolderName()
         {
-            var currentFolderName = _file.FileInfoResultConvert.DirectoryName;
+            var outputDirectory = _file.FileInfoResultConvert.DirectoryName;
             var stop = false;
             var dvdFolderName = "DVD_" + Path.GetFileNameWithoutExtension(_file.NameVideo);
             dvdFolderName = dvdFolderName.Replace(' ', '_');
@@ -145,7 +143,7 @@ namespace Sytemex.Converter.UI.Model
 
             while (!stop)
             {
-                if (Directory.Exists(Path.Combine(currentFolderName, dvdFolderName)))
+                if (Directory.Exists(Path.Combine(outputDirectory, dvdFolderName)))
                 {
                     // Suffixes stack onto the previous name, so the second clash gives
                     // "DVD_x_1_2".
@@ -159,7 +157,7 @@ namespace Sytemex.Converter.UI.Model
 
             }
 
-            return Path.Combine(currentFolderName, dvdFolderName);
+            return Path.Combine(outputDirectory, dvdFolderName);
         }
 
         #endregion

@@ -185,7 +185,7 @@ namespace Sytemex.Converter.UI.Model
                 FilesController.Instance.FileForConvertCollection[0] : _file;
 
             // A Duration of 0 makes this Infinity or NaN.
-            double newPercent = ((double)progressInfo.CurrentDuration / (double)fileForConvert.Duration) * 100.0;
+            double newPercent = ((double)progressInfo.CurrentDuration / fileForConvert.Duration) * 100.0;
 
             // Each pass fills half of the bar. In the second pass, 40% done shows 50 + 20 = 70.
             if (_isConvertingFirstPass)
@@ -211,9 +211,8 @@ namespace Sytemex.Converter.UI.Model
         /// </summary>
         internal static void ClearDirForJoin()
         {
-            string dirName = GetDirForJoin();
-			DirectoryInfo recource = new DirectoryInfo(dirName);
-			foreach (FileInfo file in recource.GetFiles())
+			DirectoryInfo joinDir = new DirectoryInfo(GetDirForJoin());
+			foreach (FileInfo file in joinDir.GetFiles())
 			{
 				try
 				{
@@ -267,7 +266,7 @@ namespace Sytemex.Converter.UI.Model
             newFile.NameVideo = firstPassFile.NameVideo;
             newFile.Duration = firstPassFile.Duration;
 			newFile.SplitVisibility = Visibility.Visible;
-			newFile.PercentConverted = 50;
+			newFile.PercentConverted = HALF_JOB_DONE;
 			return newFile;
 		}
 

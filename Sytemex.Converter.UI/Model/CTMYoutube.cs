@@ -78,7 +78,7 @@ namespace Sytemex.Converter.UI.Model
                 // minutes.
                 conversionParameters.OutputFileSuffix = (_partsConverted + 1).ToString(CultureInfo.InvariantCulture);
                 conversionParameters.TimeStart = _partsConverted * _youtubeVideoMaxDuration;
-                conversionParameters.TimeLength = GetVideoLength();
+                conversionParameters.TimeLength = GetPartLength();
             }
 
             conversionParameters.VideoBitrate = OutputFileParameters.VIDEO_BITRATE_AUTO;
@@ -156,7 +156,7 @@ namespace Sytemex.Converter.UI.Model
             return partsCount;
         }
 
-        private long GetVideoLength()
+        private long GetPartLength()
         {
             var partsCount = GetCountOutputFilePart(_file.Duration);
 

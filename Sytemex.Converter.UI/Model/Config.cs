@@ -10,7 +10,7 @@ namespace Sytemex.Converter.UI.Model
     {
         private const string _configFileNameAudio = "";
         private const string _configFileNameVideo = "\\SytemexVideoConverterSettings.cfg";
-        private static readonly object _lockFlag = new object();
+        private static readonly object _instanceLock = new object();
         private static Config _instance;
         private static readonly bool _isAudio = false;
         public static bool IsAudio
@@ -30,7 +30,7 @@ namespace Sytemex.Converter.UI.Model
             // first use.
             get
             {
-                lock (_lockFlag)
+                lock (_instanceLock)
                 {
                     if (_instance == null)
                         _instance = ReadConfigSettingFromFile();
@@ -62,8 +62,7 @@ namespace Sytemex.Converter.UI.Model
                 using (FileStream fs = File.OpenRead(configFilePath))
                 {
                     XmlSerializer ser = new XmlSerializer(typeof(Config));
-                    Config config = (Config)ser.Deserialize(fs);
-                    return config;
+                    return (Config)ser.Deserialize(fs);
                 }
             }
             catch (Exception ex)

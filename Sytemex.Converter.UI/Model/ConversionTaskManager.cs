@@ -89,7 +89,7 @@ namespace Sytemex.Converter.UI.Model
             // Long division runs before the conversion to double, so the percentage is whole: 1234
             // * 100 / 5000 = 24.
             double percentConvert = (currentDuration * 100) / allDuration;
-            // Out-of-range values from 0 to 400 are excluded, and anything outside shows as 1.
+            // Values outside 0 to 400 show as 1.
             if (percentConvert > 400 || percentConvert < 0) percentConvert = 1;
             _file.PercentConverted = percentConvert;
         }
@@ -122,7 +122,7 @@ namespace Sytemex.Converter.UI.Model
             }
             else
                 frameSize = frameSizeRecommended = new FrameSize(item.Width, item.Height);
-            OutputFileParameters parameter = new OutputFileParameters
+            return new OutputFileParameters
             {
                 VideoEncoder = format == null ? String.Empty : format.CustomVideoCodec.VideoEncoderString,
                 AudioEncoder = format == null ? String.Empty : format.CustomAudioEncoder.AudioEncoderValue,
@@ -145,7 +145,6 @@ namespace Sytemex.Converter.UI.Model
                 QualityScale = GetQuality(item.SelectedQuality),
                 ShouldRescale = shouldRescale,
             };
-            return parameter;
         }
         /// <summary>
         /// GetTaskManager returns these by index, so the order here must match the indexes used
@@ -172,13 +171,13 @@ namespace Sytemex.Converter.UI.Model
         {
             return GetTaskManager(false);
         }
-        internal static ConversionTaskManager GetTaskManager(bool ignoreMassTaskManagers)
+        internal static ConversionTaskManager GetTaskManager(bool ignoreJoin)
         {
             if (DeviceManager.Instance.SelectedDeviceItem == null) return null;
             #region With join
-            // Joining wins over every other rule unless ignoreMassTaskManagers is set. Youtube
+            // Joining wins over every other rule unless ignoreJoin is set. Youtube
             // comes next, before any extension check.
-            if (VideoRenderer.Instance.IsNeedJoinFiles && !ignoreMassTaskManagers) return _managers[0];
+            if (VideoRenderer.Instance.IsNeedJoinFiles && !ignoreJoin) return _managers[0];
             #endregion
             #region Youtube
             if (DeviceManager.Instance.IsSelectedDeviceYoutube) return _managers[1];
@@ -226,8 +225,7 @@ namespace Sytemex.Converter.UI.Model
         #region Private methods
         private void FillOutputOptions(OutputVideoOptions optionsSetter, FileForConvert file, CVideoStreamInfo videoStream)
         {
-            OutputFileParameters outputFileParameters = CreateConversionParameters(file, videoStream);
-            optionsSetter.SetOutputOptions(outputFileParameters);
+            optionsSetter.SetOutputOptions(CreateConversionParameters(file, videoStream));
         }
         private static int GetQuality(int selectedQuality)
         {

@@ -153,14 +153,14 @@ namespace Sytemex.Converter.UI.Model
 		// Creates user specified frame size items (Custom, Original size, etc)
 		private void CreateUserFormatDeviceItem()
 		{
-			DeviceItemInfo itemInfo = new DeviceItemInfo();
-			itemInfo.DeviceItemName = Properties.Resources.FormatSettingsCustomFrame;
-			itemInfo.AddSetting( new DeviceSetting("Custom", "Custom"));
-			_lstItems.Insert( 0, new DeviceItemFormat( itemInfo, this ));
-			DeviceItemInfo itemInfo1 = new DeviceItemInfo();
-			itemInfo1.DeviceItemName = Properties.Resources.FormatSettingsOriginalFrame;
-			itemInfo1.AddSetting( new DeviceSetting("Custom", "Custom"));
-			_lstItems.Insert( 0, new DeviceItemFormat( itemInfo1, this ));
+			DeviceItemInfo customFrameItemInfo = new DeviceItemInfo();
+			customFrameItemInfo.DeviceItemName = Properties.Resources.FormatSettingsCustomFrame;
+			customFrameItemInfo.AddSetting( new DeviceSetting("Custom", "Custom"));
+			_lstItems.Insert( 0, new DeviceItemFormat( customFrameItemInfo, this ));
+			DeviceItemInfo originalFrameItemInfo = new DeviceItemInfo();
+			originalFrameItemInfo.DeviceItemName = Properties.Resources.FormatSettingsOriginalFrame;
+			originalFrameItemInfo.AddSetting( new DeviceSetting("Custom", "Custom"));
+			_lstItems.Insert( 0, new DeviceItemFormat( originalFrameItemInfo, this ));
 		}
 
 		// Create a normal Frame size item based on the pixel size
@@ -407,7 +407,7 @@ namespace Sytemex.Converter.UI.Model
 				return true;
 			}
 			Device other = obj as Device;
-			if( ((object)other) == null )
+			if( other == null )
 			{
 				return false;
 			}

@@ -118,7 +118,7 @@ namespace Sytemex.Converter.UI.Model
         {
             // An item without XML info reads every setting as an empty string.
             if (_deviceItemInfo == null) return String.Empty;
-            DeviceSetting deviceSetting = _deviceItemInfo.GetSettings(itemName);
+            DeviceSetting deviceSetting = _deviceItemInfo.GetSetting(itemName);
             if (deviceSetting == null) return String.Empty;
             return deviceSetting.Value;
         }

@@ -192,7 +192,7 @@ namespace Sytemex.Converter.UI.Model
             }
             else
             {
-                _customFrameSizeWidth= GetIntedSetting("SizeWidth");
+                _customFrameSizeWidth= GetIntSetting("SizeWidth");
                 if (_customFrameSizeWidth == -1)
                     this._customFrameSizeWidth = (_lastWidth == 0 ? GetOriginalWidth(): _lastWidth);
             }
@@ -202,17 +202,17 @@ namespace Sytemex.Converter.UI.Model
         /// Returns -1 when the setting is missing, empty or not an integer, so -1 serves as "not
         /// set".
         /// </summary>
-        private int GetIntedSetting(string settingName)
+        private int GetIntSetting(string settingName)
         {
             var settingStr =   GetSettingItem(settingName);
 
             if (string.IsNullOrEmpty(settingStr))
                 return -1;
 
-            int width;
+            int value;
 
-            if (int.TryParse(settingStr, out width))
-                return width;
+            if (int.TryParse(settingStr, out value))
+                return value;
 
             return -1;
         }
@@ -226,7 +226,7 @@ namespace Sytemex.Converter.UI.Model
             }
             else
             {
-                _customFrameSizeHeight = GetIntedSetting("SizeHeight");
+                _customFrameSizeHeight = GetIntSetting("SizeHeight");
                 if (_customFrameSizeHeight == -1)
                     this._customFrameSizeHeight = (_lastHeight == 0 ? GetOriginalHeight() : _lastHeight);
             }

@@ -49,7 +49,7 @@ namespace Sytemex.Converter.UI.Model
 			_settings = lstSettings.ToArray();
 		}
 
-		public DeviceSetting GetSettings( string settingName)
+		public DeviceSetting GetSetting( string settingName)
 		{
 			if( string.IsNullOrEmpty( settingName ) )
 			{

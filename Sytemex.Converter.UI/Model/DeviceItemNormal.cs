@@ -230,7 +230,7 @@ namespace Sytemex.Converter.UI.Model
 			{
 				return 0;
 			}
-			DeviceSetting setting = _deviceItemInfo.GetSettings( settingName );
+			DeviceSetting setting = _deviceItemInfo.GetSetting( settingName );
 			if( setting == null )
 			{
 				return 0;

@@ -42,12 +42,12 @@ namespace Sytemex.Converter.UI.Model
 					return;
 
 				_selectedDeviceItem = value;
-				bool isYouTubeDevCur = false;
+				bool isYoutube = false;
 				// A name containing "youtube" anywhere, in any case, counts as a YouTube device.
 				if (_selectedDeviceItem != null && _selectedDeviceItem.Name.ToUpperInvariant().IndexOf("YOUTUBE", StringComparison.OrdinalIgnoreCase) > -1)
-					isYouTubeDevCur = true;
+					isYoutube = true;
 
-				IsSelectedDeviceYoutube = isYouTubeDevCur;
+				IsSelectedDeviceYoutube = isYoutube;
 
 				if (value != null)
 					Logger.Instance.WriteInfo("SelectedDeviceItem {0}", value.ToString());
@@ -108,18 +108,18 @@ namespace Sytemex.Converter.UI.Model
 		/// countPressedButton is added to, not reset, so repeated calls give a total over several
 		/// lists.
 		/// </summary>
-		private static bool IsContentSelectedDeviceItem(ref int countPressedButton, List<Device> lstDevices)
+		private static bool ContainsPressedButton(ref int countPressedButton, List<Device> lstDevices)
 		{
 			if (lstDevices == null)
 				return false;
-			bool _isListContentSelectedDeviceItem = false;
+			bool hasPressedButton = false;
 			foreach (Device dev in lstDevices)
 				if (dev.IsPressedButton)
 				{
-					_isListContentSelectedDeviceItem = true;
+					hasPressedButton = true;
 					countPressedButton = countPressedButton + 1;
 				}
-			return _isListContentSelectedDeviceItem;
+			return hasPressedButton;
 		}
 
 		#endregion Private static Methods
@@ -139,11 +139,11 @@ namespace Sytemex.Converter.UI.Model
 					return _lstDevices.ToArray();
 
 				string strDevices = "Devices";
-				string[] devicesName = LoadDeviceNames(strDevices);
-				if (devicesName == null)
+				string[] deviceNames = LoadDeviceNames(strDevices);
+				if (deviceNames == null)
 					_lstDevices = new List<Device>();
 				else
-					_lstDevices = GetDevices(devicesName, strDevices, false);
+					_lstDevices = GetDevices(deviceNames, strDevices, false);
 
 				return _lstDevices.ToArray();
 			}
@@ -166,12 +166,12 @@ namespace Sytemex.Converter.UI.Model
 					return _lstFormats.ToArray();
 
 				string strFormats = "Formats";
-				string[] devicesName = LoadDeviceNames(strFormats);
+				string[] deviceNames = LoadDeviceNames(strFormats);
 
-				if (devicesName == null)
+				if (deviceNames == null)
 					_lstFormats = new List<Device>();
 				else
-					_lstFormats = GetDevices(devicesName, strFormats, true);
+					_lstFormats = GetDevices(deviceNames, strFormats, true);
 
 				return _lstFormats.ToArray();
 			}
@@ -209,7 +209,7 @@ namespace Sytemex.Converter.UI.Model
 			string path = AppDomain.CurrentDomain.BaseDirectory + folderName + "\\" + deviceName + ".xml";
 
 			DeviceInfo devInfo = null;
-			var _xmlFormatter = new DataContractSerializer(typeof(DeviceInfo));
+			var xmlFormatter = new DataContractSerializer(typeof(DeviceInfo));
 			if (File.Exists(path) == false)
 			{
 				Logger.Instance.WriteWarning("LoadDeviceInfo", "Couldn't file file " + deviceName + ".xml Full name: " + path);
@@ -220,7 +220,7 @@ namespace Sytemex.Converter.UI.Model
 			try
 			{
 				reader = XmlReader.Create(path);
-				devInfo = (DeviceInfo)_xmlFormatter.ReadObject(reader);
+				devInfo = (DeviceInfo)xmlFormatter.ReadObject(reader);
 			}
 			catch (Exception ex)
 			{
@@ -349,13 +349,13 @@ namespace Sytemex.Converter.UI.Model
 		{
 			var countPressedButton = 0;
 
-			bool dev = IsContentSelectedDeviceItem(ref countPressedButton, _lstDevices);
-			bool format = IsContentSelectedDeviceItem(ref countPressedButton, _lstFormats);
+			bool hasPressedDevice = ContainsPressedButton(ref countPressedButton, _lstDevices);
+			bool hasPressedFormat = ContainsPressedButton(ref countPressedButton, _lstFormats);
 
 			if (countPressedButton > 1)
 				Logger.Instance.WriteError("DeviceManager", "countPressedButton = " + countPressedButton.ToString(CultureInfo.InvariantCulture));
 
-			if (!dev && !format)
+			if (!hasPressedDevice && !hasPressedFormat)
 			{
 				_selectedDeviceItem = null;
 				OnPropertyChanged("IsSelectedDeviceItem");
@@ -370,21 +370,21 @@ namespace Sytemex.Converter.UI.Model
 		{
 			if (deviceNames == null)
 				return null;
-			var lList = new List<Device>();
-			foreach (var devStrCur in deviceNames)
+			var devices = new List<Device>();
+			foreach (var deviceName in deviceNames)
 			{
-				var deviceInfo = LoadDeviceInfo(devStrCur, folderName);
+				var deviceInfo = LoadDeviceInfo(deviceName, folderName);
 				if (deviceInfo != null)
 				{
 					LoadDeviceInfoPathToImage(deviceInfo, folderName);
 					if (String.IsNullOrEmpty(deviceInfo.PathButtonImage))
-						lList.Add(isFormats ? new Device(deviceInfo, true) : new Device(deviceInfo));
+						devices.Add(isFormats ? new Device(deviceInfo, true) : new Device(deviceInfo));
 					else
-						lList.Add(isFormats ? new DeviceExt(deviceInfo, true) : new DeviceExt(deviceInfo));
+						devices.Add(isFormats ? new DeviceExt(deviceInfo, true) : new DeviceExt(deviceInfo));
 				}
 			}
 
-			return lList;
+			return devices;
 		}
 
 		#endregion Other private methods

@@ -31,7 +31,7 @@ namespace SytemexConverter.Tests
                     if (folderName == "Formats")
                         Assert.StartsWith(".", info.BaseFileExt);
                     else
-                        Assert.All(info.Items, item => Assert.StartsWith(".", item.GetSettings("FileExtention").Value));
+                        Assert.All(info.Items, item => Assert.StartsWith(".", item.GetSetting("FileExtention").Value));
                 }
             }
         }
@@ -39,7 +39,7 @@ namespace SytemexConverter.Tests
         [Fact]
         public void ItemWithoutSettingsFindsNoSetting()
         {
-            Assert.Null(new DeviceItemInfo().GetSettings("FileExtention"));
+            Assert.Null(new DeviceItemInfo().GetSetting("FileExtention"));
         }
 
         private static object Read(Type type, string path)
