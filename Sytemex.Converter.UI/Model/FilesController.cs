@@ -134,11 +134,11 @@ namespace Sytemex.Converter.UI.Model
         /// Puts the file before the given one (the row under the drop line), or last when there is
         /// none.
         /// </summary>
-        public void InsertFile(FileForConvert file, FileForConvert after)
+        public void InsertFile(FileForConvert file, FileForConvert next)
         {
             if (file == null)
                 return;
-            int index = after == null ? _fileForConvertCollection.Count : _fileForConvertCollection.IndexOf(after);
+            int index = next == null ? _fileForConvertCollection.Count : _fileForConvertCollection.IndexOf(next);
             _fileForConvertCollection.Insert(index, file);
         }
 

@@ -40,9 +40,7 @@ namespace Sytemex.Converter.UI.Model
                 if (_aspect != null )
                     return _aspect.AspectRatio;
 
-                Double retVal = (Int32)((((double)this.Width / (double)this.Height) * 10000)) / 10000d;
-
-                return retVal; 
+                return (Int32)((((double)this.Width / this.Height) * 10000)) / 10000d;
             }
         }
 

@@ -7,13 +7,13 @@ namespace Sytemex.Converter.UI.Model
 {
   class FrameSizes
   {
-    private static Dictionary<string, FrameSize> _dic;
+    private static Dictionary<string, FrameSize> _frameSizesByCode;
     private static List<FrameSize> _lstFrameSizesForBaseFormat;
 
-    private static Dictionary<string, FrameSize> Dic { get { return _dic; } }
+    private static Dictionary<string, FrameSize> FrameSizesByCode { get { return _frameSizesByCode; } }
 
     #region properties
-    internal static ReadOnlyCollection<FrameSize> FrameSizesAll { get { return new ReadOnlyCollection<FrameSize>(Dic.Values.ToList()); } }
+    internal static ReadOnlyCollection<FrameSize> FrameSizesAll { get { return new ReadOnlyCollection<FrameSize>(FrameSizesByCode.Values.ToList()); } }
 
     /// <summary>
     /// Main return frame size list
@@ -32,7 +32,7 @@ namespace Sytemex.Converter.UI.Model
       {
         return
           new ReadOnlyCollection<FrameSize>(
-            Dic
+            FrameSizesByCode
             .Where(x => x.Key.ToUpperInvariant().Contains("CIF"))
             .Select(x => x.Value)
             .ToArray());
@@ -45,9 +45,8 @@ namespace Sytemex.Converter.UI.Model
 
     static FrameSizes()
     {
-      _dic = new Dictionary<string, FrameSize>();
+      _frameSizesByCode = new Dictionary<string, FrameSize>();
       _lstFrameSizesForBaseFormat = new List<FrameSize>();
-      _dic = new Dictionary<string, FrameSize>();
       LoadDictionaryItems();
     }
 
@@ -109,11 +108,11 @@ namespace Sytemex.Converter.UI.Model
 
     private static void AddFrameSize(string code, int width, int height, FrameRatio frameRatio, bool addToBaseFormatList)
     {
-      if (!Dic.ContainsKey(code))
-        Dic.Add(code, new FrameSize(code, width, height, frameRatio));
+      if (!FrameSizesByCode.ContainsKey(code))
+        FrameSizesByCode.Add(code, new FrameSize(code, width, height, frameRatio));
 
       if (addToBaseFormatList)
-        _lstFrameSizesForBaseFormat.Add(Dic[code]);
+        _lstFrameSizesForBaseFormat.Add(FrameSizesByCode[code]);
     }
     #endregion constructors
 
@@ -124,16 +123,16 @@ namespace Sytemex.Converter.UI.Model
     /// </summary>
     public static FrameSize GetFrameSize(string code)
     {
-      if (Dic.ContainsKey(code))
-        return Dic[code];
+      if (FrameSizesByCode.ContainsKey(code))
+        return FrameSizesByCode[code];
 
       return null;
     }
 
     internal static string GetCodeBySize(int width, int height)
     {
-      var strFinded = Dic.Values.Where(x => x.Width == width && x.Height == height).ToArray();
-      if (strFinded.Length > 0) return strFinded[0].Code;
+      var found = FrameSizesByCode.Values.Where(x => x.Width == width && x.Height == height).ToArray();
+      if (found.Length > 0) return found[0].Code;
       return String.Empty;
     }
     #endregion methods

@@ -26,10 +26,10 @@ namespace Sytemex.Converter.UI.Model
       /// </summary>
       public override bool Equals(object obj)
       {
-          LanguageTemplate sett = obj as LanguageTemplate;
-          if (sett == null)
+          LanguageTemplate other = obj as LanguageTemplate;
+          if (other == null)
               return false;
-          return (this.ISOCode == sett.ISOCode);
+          return (this.ISOCode == other.ISOCode);
 
       }
 
@@ -37,12 +37,12 @@ namespace Sytemex.Converter.UI.Model
       /// IsFirst and IsLast are not set here. They stay false until a caller marks the ends of a
       /// list.
       /// </summary>
-      public LanguageTemplate(string name, string nativename, string isocode, string cult)
+      public LanguageTemplate(string name, string nativename, string isocode, string culture)
       {
           Name = name;
           NativeName = nativename;
           ISOCode = isocode;
-          Culture = cult;
+          Culture = culture;
       }
 
       /// <summary>

@@ -55,8 +55,7 @@ namespace Sytemex.Converter.UI.Model
 		{
 			Helpers.CreateNeededFolders(folder.FullName);
 
-			var strm_file = GetAvailableName(folder);
-			return Save(strm_file);
+			return Save(GetAvailableName(folder));
 		}
 
 		/// <summary>
@@ -67,10 +66,10 @@ namespace Sytemex.Converter.UI.Model
 		{
 			try
 			{
-				using (StreamWriter wrtr = new StreamWriter(path))
+				using (StreamWriter writer = new StreamWriter(path))
 				{
-					foreach (var str in _itemPaths)
-						wrtr.WriteLine(str);
+					foreach (var itemPath in _itemPaths)
+						writer.WriteLine(itemPath);
 				}
 				return path;
 			}
@@ -89,15 +88,15 @@ namespace Sytemex.Converter.UI.Model
 		/// </summary>
 		private static string GetAvailableName(DirectoryInfo folder)
 		{
-			string strFile = "playlist{0}.m3u";
+			string nameFormat = "playlist{0}.m3u";
 
 			string path = Path.Combine(folder.FullName,
-						   string.Format(CultureInfo.InvariantCulture, strFile, ""));
+						   string.Format(CultureInfo.InvariantCulture, nameFormat, ""));
 			int i = 1;
 			while (File.Exists(path))
 			{
 				path = Path.Combine(folder.FullName,
-						   string.Format(CultureInfo.InvariantCulture, strFile, i));
+						   string.Format(CultureInfo.InvariantCulture, nameFormat, i));
 				i++;
 			}
 			return path;

@@ -75,13 +75,11 @@ namespace Sytemex.Converter.UI.Model
 		 *###################################################################################*/
 
 		/// <summary>
-		///  private Unitility method to store these VideoEncoders in a list
-		///  returns a List with list of strings
+		///  private utility method to store these VideoEncoders in a list
 		/// </summary>
 		private static List<VideoEncoder> GetCollection()
 		{
-			// Get List with these VideoEncoders as List of strings. 
-			List<VideoEncoder> lstVideoEncoder = new List<VideoEncoder>
+			return new List<VideoEncoder>
 				{
 					_videoEncoderAuto,
 					new VideoEncoder( "mpeg4", "DivX"),
@@ -94,7 +92,6 @@ namespace Sytemex.Converter.UI.Model
 					new VideoEncoder( "wmv2", "WMV8"),
 					new VideoEncoder( "libtheora", "OGG"),
 				};
-			return lstVideoEncoder;
 		}
 
 		#endregion // private methods

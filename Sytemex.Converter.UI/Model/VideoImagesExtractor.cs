@@ -52,9 +52,7 @@ namespace Sytemex.Converter.UI.Model
             try
             {
                 SeekValidFrame(time, converter);
-                Image im = null;
-                im = PictureDispHost.GetPictureFromIPicture(converter.AVPrope.CurrentPicture);
-                return im;
+                return PictureDispHost.GetPictureFromIPicture(converter.AVPrope.CurrentPicture);
             }
             catch (Exception exc)
             {
@@ -71,11 +69,11 @@ namespace Sytemex.Converter.UI.Model
         {
             int offset = 1;
             SeekForFrame(time, converter);
-            var fr = converter.AVPrope.FrameInfo;
-            while ((fr.PictureType == CPictureType.ptUnknown) && offset < 8)
+            var frameInfo = converter.AVPrope.FrameInfo;
+            while ((frameInfo.PictureType == CPictureType.ptUnknown) && offset < 8)
             {
                 SeekForFrame(time + offset, converter);
-                fr = converter.AVPrope.FrameInfo;
+                frameInfo = converter.AVPrope.FrameInfo;
                 offset++;
             }
         }
@@ -103,18 +101,18 @@ namespace Sytemex.Converter.UI.Model
             {
                 AppVM.DoEvents();
                 var imageSize = new System.Drawing.Size { Height = 55, Width = (int)(55d * image.Width / image.Height) };
-                var image1 = new BitmapImage();
-                image1.BeginInit();
-                image1.StreamSource = new MemoryStream();
+                var thumbnail = new BitmapImage();
+                thumbnail.BeginInit();
+                thumbnail.StreamSource = new MemoryStream();
                 using (image)
                 using (var bitmap = new Bitmap(image, imageSize))
                 {
-                    bitmap.Save(image1.StreamSource, System.Drawing.Imaging.ImageFormat.Bmp);
+                    bitmap.Save(thumbnail.StreamSource, System.Drawing.Imaging.ImageFormat.Bmp);
                 }
 
-                image1.StreamSource.Position = 0;
-                image1.EndInit();
-                return image1;
+                thumbnail.StreamSource.Position = 0;
+                thumbnail.EndInit();
+                return thumbnail;
             }
             catch (Exception exc)
             {

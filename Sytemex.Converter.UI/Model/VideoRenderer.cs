@@ -16,8 +16,8 @@ namespace Sytemex.Converter.UI.Model
     /// </summary>
     public sealed class VideoRenderer : IDisposable
     {
-        //the only creates object of ViderRenderClass in app
-        private static VideoRenderer _object;
+        // The only instance in the app.
+        private static VideoRenderer _instance;
         /// <summary>
         /// Created lazily on first access, so the first caller also pays for initialising the
         /// wrapper.
@@ -26,9 +26,9 @@ namespace Sytemex.Converter.UI.Model
         {
             get
             {
-                if (_object == null)
-                    _object = new VideoRenderer();
-                return _object;
+                if (_instance == null)
+                    _instance = new VideoRenderer();
+                return _instance;
             }
         }
         private CAVEditLib.ICAVConverter _converter;
@@ -40,7 +40,7 @@ namespace Sytemex.Converter.UI.Model
         /// keys contiguous.
         /// </summary>
         private Dictionary<int, FileForConvert> _dicFiles = new Dictionary<int, FileForConvert>();
-        private OutputVideoOptions _optionForm = null;
+        private OutputVideoOptions _outputVideoOptions = null;
         
         /// <summary>
         /// Progress and terminate events are hooked only when a converter exists. With no
@@ -51,8 +51,8 @@ namespace Sytemex.Converter.UI.Model
             CAVWrapper.Initialize();
             _converter = CAVWrapper.Converter;
 
-            _optionForm = new OutputVideoOptions();
-            _optionForm.SetConverter(_converter);
+            _outputVideoOptions = new OutputVideoOptions();
+            _outputVideoOptions.SetConverter(_converter);
             if (_converter != null)
             {
                 CAVWrapper.OnProgressInfo += new ProgressInfoEventHandler(OnProgressInfo);
@@ -105,7 +105,7 @@ namespace Sytemex.Converter.UI.Model
             }
             try
             {
-                _optionForm.InitInputOptions();
+                _outputVideoOptions.InitInputOptions();
                 ReadInputFileData(file);
 
                 try
@@ -229,7 +229,6 @@ namespace Sytemex.Converter.UI.Model
         /// </summary>
         private void AddTask(ICInputOptions inputOptions, ICOutputOptions outputOptions, FileForConvert fileForConvert)
         {
-            int retValue = 0;
             if (_converter == null)
                 return;
             if (inputOptions == null || outputOptions == null)
@@ -238,8 +237,8 @@ namespace Sytemex.Converter.UI.Model
             outputOptions.FileName = outputOptions.FileName.Replace("N/A", "");
             // A negative result means the converter refused the task. The file is marked with the
             // error, which StartConvert counts when deciding whether anything is left to run.
-            retValue = _converter.AddTask(inputOptions.FileName, outputOptions.FileName);
-            if (retValue < 0)
+            int taskIndex = _converter.AddTask(inputOptions.FileName, outputOptions.FileName);
+            if (taskIndex < 0)
             {
                 Logger.Instance.WriteError("VideoRender.AddFile()", "*** Add Task Failed: " + _converter.LastErrMsg);
                 fileForConvert.SetError(_converter.LastErrMsg); 
@@ -258,8 +257,7 @@ namespace Sytemex.Converter.UI.Model
         /// </summary>
         private void ReadInputFileData(FileForConvert fileForConvert)
         {
-            long duration = _converter.AVPrope.FileStreamInfo.Duration;
-            fileForConvert.Duration = duration;
+            fileForConvert.Duration = _converter.AVPrope.FileStreamInfo.Duration;
             fileForConvert.FormatVideo = _converter.AVPrope.FormatName.ToUpperInvariant();
             if (_converter.AVPrope.FirstAudioStreamIndex < 0)
                 fileForConvert.FormatAudio = "N/A";
@@ -291,12 +289,12 @@ namespace Sytemex.Converter.UI.Model
             try
             {
                 // Clears a start time left in the shared input options by an earlier task.
-                _optionForm.InitInputOptions();
+                _outputVideoOptions.InitInputOptions();
                 // A task manager is fetched for every file. ConvertStop and FinishConversion act
                 // on whichever one was set last.
                 _taskManager = ConversionTaskManager.GetTaskManager();
                 _taskManager.SetFileForConvert(file);
-                _taskManager.SetOutputOptions(_converter, _optionForm);
+                _taskManager.SetOutputOptions(_converter, _outputVideoOptions);
 
                 _converter.InputOptions.FileName = _converter.AVPrope.FileName;
 
@@ -395,11 +393,11 @@ namespace Sytemex.Converter.UI.Model
         
         private void OnTerminateInfo(ICTerminateInfo terminateInfo)
         {
-            int taskInd = terminateInfo.TaskIndex;
-            bool exc = terminateInfo.Exception;
-            if (taskInd < 0)
+            int taskIndex = terminateInfo.TaskIndex;
+            bool failed = terminateInfo.Exception;
+            if (taskIndex < 0)
                 return;
-            if (!_dicFiles.ContainsKey(taskInd))
+            if (!_dicFiles.ContainsKey(taskIndex))
             {
                 Logger.Instance.WriteError("OnProgressInfo()", "couldn't find file by taskIndex");
                 return;
@@ -415,7 +413,7 @@ namespace Sytemex.Converter.UI.Model
             // StartConvert, which returns early while this flag is set.
             _isConvertingFiles = false;
             
-            if (exc)
+            if (failed)
             {
                 _taskManager.OnCompletedError(terminateInfo.ExceptionMsg);
             }

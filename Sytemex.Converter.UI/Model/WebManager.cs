@@ -23,7 +23,7 @@ namespace Sytemex.Converter.UI.Model
     
     public string DownloadLocation { get; private set; }  // the location of downloaded file
     
-    public string Culture { get; private set; } // language of removed product
+    public string Culture { get; private set; } // language of remote product
 
     public Exception LastException { get; private set;}
 
@@ -67,7 +67,7 @@ namespace Sytemex.Converter.UI.Model
     #region Public methods
 
     /// <summary>
-    /// Опен хомепейдж
+    /// Opens the home page
     /// </summary>
     /// <returns>true on success, false on failure</returns>
     public bool OpenHomeUrl()
@@ -84,7 +84,7 @@ namespace Sytemex.Converter.UI.Model
     }
 
     /// <summary>
-    /// Опен хелеппейдж
+    /// Opens the help page
     /// </summary>
     /// <returns>true on success, false on failure</returns>
     public bool OpenHelpUrl()
