@@ -342,7 +342,7 @@ namespace Sytemex.Converter.UI
     {
       // When all files are shown the wheel is swallowed by lstFiles_PreviewMouseWheel, so
       // scrolling happens only in the paged view.
-      if (!FilesController.Instance.IsShowAllFiles) scrollVeiwerDevices.MouseWheel();
+      if (!FilesController.Instance.IsShowAllFiles) scrollVeiwerDevices.MouseWheelDown();
     }
 
     private void TextBox_PreviewKeyUp(object sender, KeyEventArgs e)

@@ -28,8 +28,8 @@ namespace Sytemex.Converter.UI.Controls
         private AdornerLayer _adornerLayer;
         private DropPreviewAdorner _overlayElement;
         private int _originalItemIndex;
-        private EventHandler<StartedDraggingEventArgs> StartedDraggingHandler;
-        private EventHandler<FinishedDraggingEventArgs> FinishedDraggingHandler;
+        private EventHandler<StartedDraggingEventArgs> _startedDragging;
+        private EventHandler<FinishedDraggingEventArgs> _finishedDragging;
         private GlowAdorner _glowEffectAdorner, _glowIndicator;
         private int _currentGlowIndex = -1;
         /// <summary>
@@ -38,13 +38,13 @@ namespace Sytemex.Converter.UI.Controls
         /// </summary>
         public event EventHandler<StartedDraggingEventArgs> StartedDragging
         {
-            add { StartedDraggingHandler = (EventHandler<StartedDraggingEventArgs>)Delegate.Combine(StartedDraggingHandler, value); }
-            remove { StartedDraggingHandler = (EventHandler<StartedDraggingEventArgs>)Delegate.Remove(StartedDraggingHandler, value); }
+            add { _startedDragging = (EventHandler<StartedDraggingEventArgs>)Delegate.Combine(_startedDragging, value); }
+            remove { _startedDragging = (EventHandler<StartedDraggingEventArgs>)Delegate.Remove(_startedDragging, value); }
         }
         public event EventHandler<FinishedDraggingEventArgs> FinishedDragging
         {
-            add { FinishedDraggingHandler = (EventHandler<FinishedDraggingEventArgs>)Delegate.Combine(FinishedDraggingHandler, value); }
-            remove { FinishedDraggingHandler = (EventHandler<FinishedDraggingEventArgs>)Delegate.Remove(FinishedDraggingHandler, value); }
+            add { _finishedDragging = (EventHandler<FinishedDraggingEventArgs>)Delegate.Combine(_finishedDragging, value); }
+            remove { _finishedDragging = (EventHandler<FinishedDraggingEventArgs>)Delegate.Remove(_finishedDragging, value); }
         }
         #region Public Properties
         public int OriginalItemIndex
@@ -200,8 +200,8 @@ namespace Sytemex.Converter.UI.Controls
                 _endPoint = endpoint;
                 //Raise the event
                 if (!_firstMove)
-                    if (FinishedDraggingHandler != null)
-                        FinishedDraggingHandler(
+                    if (_finishedDragging != null)
+                        _finishedDragging(
                             this,
                            new FinishedDraggingEventArgs(GetItemByPoint(_endPoint)));
 
@@ -219,19 +219,19 @@ namespace Sytemex.Converter.UI.Controls
             if ((InputHitTest(point) as UIElement) != null)
             {
                 //Walk up the tree until we find our object
-                var o = InputHitTest(point) as UIElement;
+                var element = InputHitTest(point) as UIElement;
                 Object obj = DependencyProperty.UnsetValue;
 
                 while (obj == DependencyProperty.UnsetValue)
                 {
-                    if (o != null)
+                    if (element != null)
                     {
-                        obj = this.ItemContainerGenerator.ItemFromContainer(o);
+                        obj = this.ItemContainerGenerator.ItemFromContainer(element);
                         if (obj == DependencyProperty.UnsetValue)
                         {
-                            o = VisualTreeHelper.GetParent(o) as UIElement;
+                            element = VisualTreeHelper.GetParent(element) as UIElement;
                         }
-                        if (o == this)
+                        if (element == this)
                         {
                             return null;
                         }
@@ -261,7 +261,7 @@ namespace Sytemex.Converter.UI.Controls
                         AddAdorner(_glowIndicator);
                         AddAdorner(_overlayElement);
 
-                        EventHandler<StartedDraggingEventArgs> handler = this.StartedDraggingHandler;
+                        EventHandler<StartedDraggingEventArgs> handler = this._startedDragging;
                         if (handler != null)
                             handler(this, new StartedDraggingEventArgs(SelectedItem));
                         _firstMove = false;
@@ -271,7 +271,7 @@ namespace Sytemex.Converter.UI.Controls
 
                     // Snaps the indicator to a 70-unit row: for Y = 150, Floor(150 / 70) = 2, so
                     // the bar is drawn at 140.
-                    double newIndex = Math.Floor(position.Y / 70);
+                    double row = Math.Floor(position.Y / 70);
 
 
                     FileForConvert item = GetItemByPoint(position) as FileForConvert;
@@ -283,7 +283,7 @@ namespace Sytemex.Converter.UI.Controls
                       // The indicator only moves while the hovered index is within the file count
                       // reported by the controller.
                       if ((index > FilesController.Instance.GetCountFiles()) == false)
-                         _glowIndicator.TopOffset = newIndex * 70;   
+                         _glowIndicator.TopOffset = row * 70;   
                     }
 
                  
@@ -347,13 +347,13 @@ namespace Sytemex.Converter.UI.Controls
                 // else removes the glow.
                 if (item != null && item.DataContext is FileForConvert && ((FileForConvert)item.DataContext).IsNotEmpty)
                 {
-                    ListBoxItem itemP = this.ItemContainerGenerator.ContainerFromItem(item.DataContext) as ListBoxItem;
+                    ListBoxItem container = this.ItemContainerGenerator.ContainerFromItem(item.DataContext) as ListBoxItem;
 
-                    if (_currentGlowIndex != this.ItemContainerGenerator.IndexFromContainer(itemP))
+                    if (_currentGlowIndex != this.ItemContainerGenerator.IndexFromContainer(container))
                     {
-                        _currentGlowIndex = this.Items.IndexOf(itemP);
+                        _currentGlowIndex = this.Items.IndexOf(container);
 
-                        Point itemPosition = this.TranslatePoint(position,itemP);
+                        Point itemPosition = this.TranslatePoint(position,container);
 
                         _glowEffectAdorner.TopOffset = position.Y - itemPosition.Y;
 

@@ -36,7 +36,7 @@ namespace Sytemex.Converter.UI.Controls
         /// Scrolls down one wheel step. It raises the change itself because the setter above never
         /// does.
         /// </summary>
-        public void MouseWheel()
+        public void MouseWheelDown()
         {
             if (ScrollInfo == null)
                 return;

@@ -36,13 +36,11 @@ namespace Sytemex.Converter.UI.Utils
 		/// </summary>
 		public static string DurationToStr(long duration)
 		{
-			string str = null;
-			str = string.Format(CultureInfo.InvariantCulture, "{0:D2}:{1:D2}:{2:D2}",
+			return string.Format(CultureInfo.InvariantCulture, "{0:D2}:{1:D2}:{2:D2}",
 			duration / AV_TIME_BASE / 60 / 60,
 			duration / AV_TIME_BASE / 60 % 60,
 			duration / AV_TIME_BASE % 60
 			);
-			return str;
 		}
 
 		/// <summary>
@@ -50,7 +48,7 @@ namespace Sytemex.Converter.UI.Utils
 		/// </summary>
 		public static long TimeSpanToLongDuration(TimeSpan timeLength)
 		{
-			return ((long)(timeLength.TotalSeconds * 1000000));
+			return ((long)(timeLength.TotalSeconds * AV_TIME_BASE));
 		}
 
 		/// <summary>
@@ -89,8 +87,7 @@ namespace Sytemex.Converter.UI.Utils
 			{
 				foreach (var str in ext)
 				{
-					string ex = str;
-					list.Add(ex.Replace("*", ""));
+					list.Add(str.Replace("*", ""));
 				}
 			}
 		}
@@ -120,11 +117,11 @@ namespace Sytemex.Converter.UI.Utils
 			var retValue = new List<string>();
 			// Data that holds no files, such as dragged text, gives no names.
 			var files = e.Data.GetData(DataFormats.FileDrop) as string[] ?? new string[0];
-			var identFils = IdentifyFiles(files);
-			var identFolders = IdentifyFolders(files);
+			var droppedFiles = IdentifyFiles(files);
+			var droppedFolders = IdentifyFolders(files);
 
-			retValue.AddRange(identFils);
-			foreach (var folderName in identFolders)
+			retValue.AddRange(droppedFiles);
+			foreach (var folderName in droppedFolders)
 			{
 				var folder = new DirectoryInfo(folderName);
 				retValue.AddRange(Array.ConvertAll(folder.GetFiles(), x => x.FullName));
@@ -185,11 +182,11 @@ namespace Sytemex.Converter.UI.Utils
 		private static string[] VerifyFiles(string[] files)
 		{
 			var lstFiles = new List<string>();
-			IList<string> _ext = Config.IsAudio ? ExtensionsAudio : ExtensionsVideo;
+			IList<string> extensions = Config.IsAudio ? ExtensionsAudio : ExtensionsVideo;
 			foreach (var file in files)
 			{
 				var info = new FileInfo(file);
-				if (_ext.Contains(info.Extension.ToLowerInvariant()))
+				if (extensions.Contains(info.Extension.ToLowerInvariant()))
 					lstFiles.Add(file);
 			}
 			return lstFiles.ToArray();
@@ -197,9 +194,9 @@ namespace Sytemex.Converter.UI.Utils
 
 		public static string GetSignleFilenameByDragEvent(DragEventArgs e)
 		{
-			var strings = GetMultipleFilenameByDragEvent(e);
-			if (strings != null && strings.Length > 0)
-				return strings[0];
+			var files = GetMultipleFilenameByDragEvent(e);
+			if (files != null && files.Length > 0)
+				return files[0];
 			return string.Empty;
 		}
 
@@ -240,14 +237,14 @@ namespace Sytemex.Converter.UI.Utils
 				return string.Empty;
 			try
 			{
-				Shell shl = new ShellClass();
-				Folder fol = shl.NameSpace(file.Substring(0, file.LastIndexOf('\\')));
-				FolderItems fis = fol.Items();
-				foreach (FolderItem2 fi in fis)
+				Shell shell = new ShellClass();
+				Folder folder = shell.NameSpace(file.Substring(0, file.LastIndexOf('\\')));
+				FolderItems items = folder.Items();
+				foreach (FolderItem2 item in items)
 				{
-					if (fi.Path != file)
+					if (item.Path != file)
 						continue;
-					return fol.GetDetailsOf(fi, 21);
+					return folder.GetDetailsOf(item, 21);
 				}
 			}
 			catch (Exception ex)
@@ -294,20 +291,20 @@ namespace Sytemex.Converter.UI.Utils
 		/// </summary>
 		static int GetClosestSampleRate(int[] rates, int sampleRate)
 		{
-			var res = 0;
-			int msd = Int16.MaxValue;
-			int sd = Int16.MaxValue;
+			var closestRate = 0;
+			int minDistance = Int16.MaxValue;
+			int distance = Int16.MaxValue;
 			foreach (var rate in rates)
 			{
-				sd = Math.Abs(rate - sampleRate);
-				if (sd < msd)
+				distance = Math.Abs(rate - sampleRate);
+				if (distance < minDistance)
 				{
-					res = rate;
-					msd = sd;
+					closestRate = rate;
+					minDistance = distance;
 				}
 			}
 
-			return res;
+			return closestRate;
 		}
 
 		#region Creating needed folders if are not exists

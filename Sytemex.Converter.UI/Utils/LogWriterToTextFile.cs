@@ -16,17 +16,17 @@ namespace Sytemex.Converter.UI.Utils
 
 		private StreamWriter		_writerTextFile;				// Log file
 		private FileStream			_textFileStream = null;			// Log file-stream
-		private bool				_isLoadWriterTextFile = false;
+		private bool				_isOpenAttempted = false;
 		private StreamWriter WriterTextFile
 		{
 			get
 			{
 				// The flag is set even when opening failed, so a failed open is tried only once
 				// and every later write sees a null writer and is dropped.
-				if( !_isLoadWriterTextFile )
+				if( !_isOpenAttempted )
 				{
 					OpenWriterTextFile();
-					_isLoadWriterTextFile = true;
+					_isOpenAttempted = true;
 				}
 				return _writerTextFile;
 			}
@@ -124,11 +124,11 @@ namespace Sytemex.Converter.UI.Utils
 				_writerTextFile.WriteLine( "          Log start - " + DateTime.Now );
 				_writerTextFile.WriteLine( "******************************************************" );
 			}
-			catch( Exception exep)
+			catch( Exception ex)
 			{
 				// Failures while opening are only reported to the console; logging must never stop
 				// the application.
-				Console.WriteLine( "Error opening log: " + exep.Message );
+				Console.WriteLine( "Error opening log: " + ex.Message );
 			}
 		}
 

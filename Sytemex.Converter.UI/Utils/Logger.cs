@@ -41,8 +41,8 @@ namespace Sytemex.Converter.UI.Utils
       {
         try
         {
-          LoggedRecord lr = new LoggedRecord(typeLog, DateTime.Now, procedureName, text, exception);
-          _logWriter.WriteLog(lr);
+          LoggedRecord record = new LoggedRecord(typeLog, DateTime.Now, procedureName, text, exception);
+          _logWriter.WriteLog(record);
         }
         catch (Exception ex)
         {

@@ -53,7 +53,7 @@ namespace Sytemex.Converter.UI.ViewModel
     /// The five slots match the five Image bindings of the tape popup; they start as empty bitmaps
     /// so an unset index never binds to null.
     /// </summary>
-    BitmapImage[] _image = new BitmapImage[5]
+    BitmapImage[] _images = new BitmapImage[5]
                             {
                               new BitmapImage(),new BitmapImage(),new BitmapImage(),
                               new BitmapImage(),new BitmapImage()
@@ -65,7 +65,7 @@ namespace Sytemex.Converter.UI.ViewModel
     {
       // A new wrapper is returned on each get, but it wraps the same array, so slot changes are
       // visible through it.
-      get { return new ReadOnlyCollection<BitmapImage>(_image); }
+      get { return new ReadOnlyCollection<BitmapImage>(_images); }
     }
 
     public ICommand PlayVideoCommand
@@ -98,11 +98,11 @@ namespace Sytemex.Converter.UI.ViewModel
       for (int i = 0; i < 5; i++)
       {
         if (file.TapeImages.Count < i + 1)
-          _image[i] = GetDefaulImage();
+          _images[i] = GetDefaulImage();
         else
         {
-          _image[i] = file.TapeImages[i];
-          Logger.Instance.WriteInfo("InitTapeImages: Image {0} Size: {1} x {2}", i, _image[i].Width, _image[i].Height);
+          _images[i] = file.TapeImages[i];
+          Logger.Instance.WriteInfo("InitTapeImages: Image {0} Size: {1} x {2}", i, _images[i].Width, _images[i].Height);
         }
       }      
     }

@@ -365,9 +365,9 @@ namespace Sytemex.Converter.UI.ViewModel
         #region ButtonThemes
         internal void GetThemeClick()
         {
-            string linc = String.Format(CultureInfo.InvariantCulture,
+            string link = String.Format(CultureInfo.InvariantCulture,
                 "http://videoconverter.example/{0}/themes", Config.Instance.ActiveLanguage);
-            LincToSiteEcecuted(new Uri(linc));
+            LincToSiteEcecuted(new Uri(link));
         }
         #endregion
 
@@ -432,13 +432,13 @@ namespace Sytemex.Converter.UI.ViewModel
             {
                 // For the audio build the whole link is lowercased before the product name is
                 // swapped, so the replacement matches regardless of the resource's casing.
-                string linc = Properties.Resources.Help;
+                string link = Properties.Resources.Help;
                 if (Config.IsAudio)
-                    linc = linc.ToLowerInvariant().Replace("videoconverter", "audioconverter");
+                    link = link.ToLowerInvariant().Replace("videoconverter", "audioconverter");
                 // Only an "/en/" segment is replaced with the active language; a link without it
                 // is returned unchanged apart from the audio swap.
-                linc = linc.Replace("/en/", "/" + Config.Instance.ActiveLanguage + "/");
-                return linc;
+                link = link.Replace("/en/", "/" + Config.Instance.ActiveLanguage + "/");
+                return link;
             }
         }
     }

@@ -92,14 +92,14 @@ namespace Sytemex.Converter.UI.ViewModel
                 // Only non-empty files are counted and timed.
                 var fileCount = FilesController.Instance.FileForConvertCollection.Count(x => x.IsNotEmpty);
 
-                long durationSupFiles = 0;
+                long totalDuration = 0;
                 foreach (var fileForConvert in FilesController.Instance.FileForConvertCollection.Where(
                             x => x.IsNotEmpty))
-                    durationSupFiles += fileForConvert.Duration;
+                    totalDuration += fileForConvert.Duration;
 
-                var countPart = Helpers.DurationToStr(durationSupFiles);
+                var durationText = Helpers.DurationToStr(totalDuration);
                 // The text shows the file count and the total duration of those files.
-                SplitText = fileCount + " " + Properties.Resources.FormConvertParametersSplitFiles + " " + "(" + countPart + ")";
+                SplitText = fileCount + " " + Properties.Resources.FormConvertParametersSplitFiles + " " + "(" + durationText + ")";
             }
             else
                 SplitTextVisibility = Visibility.Collapsed;

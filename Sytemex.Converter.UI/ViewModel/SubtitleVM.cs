@@ -16,8 +16,8 @@ namespace Sytemex.Converter.UI.ViewModel
 
         private FileForConvert _fileForConvert;
         private bool _isContentSubtitle;
-        private static SolidColorBrush _backgroundNotSubtitle = new SolidColorBrush(Color.FromArgb((byte)255, (byte)153, (byte)153, (byte)153));
-        private static SolidColorBrush _backgroundWhithSubtitle = new SolidColorBrush(Color.FromArgb((byte)255, (byte)51, (byte)51, (byte)51));
+        private static SolidColorBrush _foregroundNoSubtitle = new SolidColorBrush(Color.FromArgb(255, 153, 153, 153));
+        private static SolidColorBrush _foregroundWithSubtitle = new SolidColorBrush(Color.FromArgb(255, 51, 51, 51));
 
         #endregion
         public SubtitleVM(FileForConvert fileForConvert)
@@ -90,10 +90,10 @@ namespace Sytemex.Converter.UI.ViewModel
             {
                 if (PathToFileWithSubtitle != Resources.FormSubtitleSelectFileText)
                 {
-                    return _backgroundWhithSubtitle; //gray 
+                    return _foregroundWithSubtitle; //gray 
                 }
 
-                return _backgroundNotSubtitle;
+                return _foregroundNoSubtitle;
             }
         }
 

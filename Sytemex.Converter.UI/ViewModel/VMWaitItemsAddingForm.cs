@@ -20,7 +20,7 @@ namespace Sytemex.Converter.UI.ViewModel
             : base()
         {
             // Every instance created adds its own handler to this static event.
-            Model.FilesInput.OnProcessedFile += new EventHandler<Model.AddingFilesEventArgs>(Instance_OnAddingFiles);
+            Model.FilesInput.OnProcessedFile += new EventHandler<Model.AddingFilesEventArgs>(FilesInput_OnProcessedFile);
         }
 
         public string ProcessedText
@@ -73,7 +73,7 @@ namespace Sytemex.Converter.UI.ViewModel
         /// <summary>
         /// The argument's runtime type tells the phase: start, finish, or one file processed.
         /// </summary>
-        private void Instance_OnAddingFiles(object sender, Model.AddingFilesEventArgs e)
+        private void FilesInput_OnProcessedFile(object sender, Model.AddingFilesEventArgs e)
         {
             // Event's argument type is StartedAddingFilesEventArgs
             Model.StartedAddingFilesEventArgs startedAddingFiles = e as Model.StartedAddingFilesEventArgs;
@@ -98,14 +98,14 @@ namespace Sytemex.Converter.UI.ViewModel
             }
 
             // Event's argument type is AddingCurrentFileEventArgs
-            Model.AddingCurrentFileEventArgs addingCurrentFiles = e as Model.AddingCurrentFileEventArgs;
+            Model.AddingCurrentFileEventArgs addingCurrentFile = e as Model.AddingCurrentFileEventArgs;
             // Per-file events with a null File are ignored and do not advance the counter.
-            if (addingCurrentFiles != null && addingCurrentFiles.File != null)
+            if (addingCurrentFile != null && addingCurrentFile.File != null)
             {
                 // The index is incremented before the text is refreshed, so the first file shows
                 // as 1.
                 _currentIndex++;
-                ProcessingFileName = addingCurrentFiles.File.FileInfo.Name;
+                ProcessingFileName = addingCurrentFile.File.FileInfo.Name;
                 OnPropertyChanged("ProcessedText");
                 AppVM.DoEvents();
             }

@@ -179,12 +179,12 @@ namespace CAVEditLib
 
         public ICProgressInfo get_ProgressInfo(int index)
         {
-            return _tasks[index].Progress();
+            return _tasks[index].GetProgressInfo();
         }
 
         public ICTerminateInfo get_TerminateInfo(int index)
         {
-            return _tasks[index].Terminate();
+            return _tasks[index].GetTerminateInfo();
         }
 
         public void ClearTasks()
@@ -238,13 +238,13 @@ namespace CAVEditLib
 
             public bool IsStarted { get; private set; }
 
-            public ICProgressInfo Progress()
+            public ICProgressInfo GetProgressInfo()
             {
                 lock (_lock)
                     return new ProgressInfo { TaskIndex = _index, CurrentDuration = _currentDuration, TotalDuration = _totalDuration };
             }
 
-            public ICTerminateInfo Terminate()
+            public ICTerminateInfo GetTerminateInfo()
             {
                 lock (_lock)
                     return _terminateInfo;
@@ -315,7 +315,7 @@ namespace CAVEditLib
 
             public void Stop(bool wait)
             {
-                if (_process == null || Terminate() != null)
+                if (_process == null || GetTerminateInfo() != null)
                     return;
                 _isStopped = true;
                 try
@@ -335,7 +335,7 @@ namespace CAVEditLib
             /// </summary>
             public void Signal(string signal)
             {
-                if (_process == null || Terminate() != null)
+                if (_process == null || GetTerminateInfo() != null)
                     return;
                 using (Process kill = FFmpeg.Start("kill", new[] { signal, _process.Id.ToString(CultureInfo.InvariantCulture) }))
                     kill.WaitForExit();
